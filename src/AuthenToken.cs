@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using BelteDor.DataAccess.Entity;
 using BelteDor.DataAccess;
-using Anywhere2Go.Library;
+using MideFen.Library;
 using BelteDor.DataAccess.Object.API;
 
 namespace BelteDor.Business

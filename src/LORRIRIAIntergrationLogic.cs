@@ -4,8 +4,7 @@ using BelteDor.DataAccess.Entity;
 using BelteDor.DataAccess.Object.API;
 using log4net;
 using System;
-using Anywhere2Go.DataAccess;
-using Anywhere2Go.Library;
+using MideFen.Library;
 using System.Data.SqlClient;
 
 namespace BelteDor.Business

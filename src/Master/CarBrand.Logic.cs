@@ -1,4 +1,3 @@
-using MideFen.DataAccess.Query;
 using MideFen.Library;
 using BelteDor.DataAccess;
 using BelteDor.DataAccess.Entity;

@@ -1,8 +1,5 @@
-using MideFen.DataAccess;
-using MideFen.DataAccess.Object;
 using MideFen.Library;
 using BelteDor.DataAccess;
-using BelteDor.DataAccess.Encryption;
 using BelteDor.DataAccess.Entity;
 using BelteDor.DataAccess.Object;
 using BelteDor.DataAccess.Object.API;

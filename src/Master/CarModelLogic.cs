@@ -3,7 +3,6 @@ using BelteDor.DataAccess;
 using BelteDor.DataAccess.Entity;
 using BelteDor.DataAccess.Object;
 using BelteDor.DataAccess.Object.API;
-using BelteDor.DataAccess.Object.CarModel;
 using log4net;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data.Entity;
-using Anywhere2Go.Library;
+using MideFen.Library;
 
 namespace BelteDor.Business.Master
 {

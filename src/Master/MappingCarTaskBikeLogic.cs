@@ -1,4 +1,3 @@
-using MideFen.DataAccess.Object;
 using BelteDor.DataAccess;
 using BelteDor.DataAccess.Entity;
 using log4net;

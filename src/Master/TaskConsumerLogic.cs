@@ -1,6 +1,6 @@
-using MideFen.Business;
 using MideFen.Business.Master;
-using MideFen.DataAccess.Entity;
+using Company = MideFen.DataAccess.Entity.Company;
+using Department = MideFen.DataAccess.Entity.Department;
 using MideFen.Library;
 using MideFen.Library.Datatables;
 using BelteDor.Business.Utility;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using MideFen.DataAccess.Exceptions;
-using MideFen.DataAccess;
 using MideFen.Library;
 using Ionic.Zip;
 using System.Data;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using MideFen.DataAccess.Exceptions;
-using MideFen.DataAccess;
 using MideFen.Library;
 using BelteDor.DataAccess;
 using BelteDor.DataAccess.Entity;

@@ -2,11 +2,9 @@ using System;
 using System.Linq;
 using BelteDor.DataAccess;
 using MideFen.Library;
-using MideFen.DataAccess;
 using BelteDor.DataAccess.Entity;
 using System.Data;
 using System.Globalization;
-using MideFen.DataAccess.Exceptions;
 
 namespace BelteDor.Business.Utility
 {

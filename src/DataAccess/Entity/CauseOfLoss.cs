@@ -1,0 +1,22 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace BelteDor.DataAccess.Entity
+{
+    [Table("CauseOfLoss")]
+    public class CauseOfLoss
+    {
+        [Key]
+        [DatabaseGenerated(DatabaseGeneratedOption.None)]
+        public string CauseId { get; set; }
+
+        public string CauseName { get; set; }
+        public string CauseNameEn { get; set; }
+        public string CauseGroup { get; set; }
+        public int? Sort { get; set; }
+        public bool? IsActive { get; set; }
+        public DateTime CreateDate { get; set; }
+        public DateTime? UpdateDate { get; set; }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+
+namespace BelteDor.DataAccess.Object.API
+{
+    public class APITaskCargoDetailResponse
+    {
+        public string TaskId { get; set; }
+        public APITaskProcess TaskProcess { get; set; }
+        public string AccidentDate { get; set; }
+        public string AccidentDateTime { get; set; }
+        public string AccidentTime { get; set; }
+        public string AccidentPlace { get; set; }
+        public string AccidentProvince { get; set; }
+        public string AccidentAmphurCode { get; set; }
+        public string AccidentDistrictCode { get; set; }
+        public string AccidentDesc { get; set; }
+        public string AccidentDamage { get; set; }
+        public string Latitude { get; set; }
+        public string Longitude { get; set; }
+        public string DriverFirstName { get; set; }
+        public string DriverLastName { get; set; }
+        public string DriverNumber { get; set; }
+        public string InformerFirstName { get; set; }
+        public string InformerLastName { get; set; }
+        public string InformerPhoneNumber { get; set; }
+        public string CarRegisTruck { get; set; }
+        public string CarryProduct { get; set; }
+        public string Note { get; set; }
+        public List<APIClaimCauseOfLoss> ClaimCauseOfLosses { get; set; }
+        public APITemplateESlip TemplateESlip { get; set; }
+    }
+}

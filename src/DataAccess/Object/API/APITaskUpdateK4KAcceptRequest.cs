@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+
+namespace BelteDor.DataAccess.Object.API
+{
+    public class APITaskUpdateK4KAcceptRequest
+    {
+        [Required]
+        public string AccId { get; set; }
+        [Required]
+        public string MyToken { get; set; }
+        [Required]
+        public bool? IsAccept { get; set; }
+    }
+}

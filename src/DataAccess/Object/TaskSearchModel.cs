@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+namespace BelteDor.DataAccess.Object
+{
+    public class TaskSearchModel
+    {
+    }
+}
