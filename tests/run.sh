@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds the library and runs the tests against the stand-ins, which it starts first and stops at
-# the end: PostgreSQL for SQL Server, Debian's aiosmtpd for the SMTP server.
+# the end: PostgreSQL for SQL Server, Debian's aiosmtpd for the SMTP server, stubs/ServiceStandIn
+# for the insurer's web services, FCM push and the picture host.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 work=$(mktemp -d)
@@ -17,5 +18,10 @@ export SMTP_PORT=$(free_port) MAILDIR="$work/maildir"
 wait_port "$SMTP_PORT"
 
 dotnet build tests/BelteDor.Business.Tests
+dotnet build stubs/ServiceStandIn
+export STUB_PORT=$(free_port) PUSH_DIR="$work/pushes" PICTURE_DIR="$work/pictures"
+mono stubs/ServiceStandIn/bin/Debug/net48/ServiceStandIn.exe "$STUB_PORT" "$PUSH_DIR" "$PICTURE_DIR" & pids+=($!)
+wait_port "$STUB_PORT"
+
 perl -pe 's/%(\w+)%/$ENV{$1}/g' tests/BelteDor.Business.Tests/App.config >tests/BelteDor.Business.Tests/bin/Debug/net48/BelteDor.Business.Tests.dll.config
 dotnet test --no-build tests/BelteDor.Business.Tests

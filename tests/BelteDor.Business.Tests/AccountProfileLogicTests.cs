@@ -27,7 +27,7 @@ namespace BelteDor.Business.Tests
         [Fact]
         public void VerifyEmailMailsATokenLinkThatMarksTheAccountVerified()
         {
-            var accId = new AccountProfileLogic(new MyContext()).SingUp(new APIAccountSignupRequest { Username = "user-" + Guid.NewGuid().ToString("N"), Password = "secret-1" }).Result.AccId;
+            var accId = TestData.NewAccount();
             var email = Guid.NewGuid().ToString("N") + "@mail.test";
 
             var sent = AspNetHost.Run((context, args) => new AccountProfileLogic(new MyContext()).VerifyEmail(new APIVerifyEmailRequest { AccId = args[0], Email = args[1] }, context), accId, email);
