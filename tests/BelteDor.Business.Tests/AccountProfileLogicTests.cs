@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using AspNetStandIn;
 using BelteDor.Business.Master;
 using BelteDor.DataAccess;
 using BelteDor.DataAccess.Object.API;

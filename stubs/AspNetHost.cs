@@ -4,12 +4,13 @@ using System.Web;
 using System.Web.Hosting;
 using Newtonsoft.Json;
 
-namespace BelteDor.Business.Tests
+namespace AspNetStandIn
 {
     /// <summary>
-    /// Runs a job that takes an HttpContext inside a real ASP.NET application domain, whose site
-    /// folder holds the test's assemblies (bin), its configuration (web.config) and the e-mail
-    /// templates, so Server.MapPath finds them. The job must not capture variables (it crosses
+    /// Stands in for the web API's ASP.NET request, for the tests and the example: runs a job that
+    /// takes an HttpContext inside a real ASP.NET application domain, whose site folder holds the
+    /// host's assemblies (bin), its configuration (web.config) and the e-mail templates, so
+    /// Server.MapPath finds them. The job must not capture variables (it crosses
     /// into the other domain); it gets its arguments as strings and its result comes back as JSON.
     /// </summary>
     public class AspNetHost : MarshalByRefObject
