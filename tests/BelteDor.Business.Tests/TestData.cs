@@ -2,6 +2,11 @@ using System;
 using BelteDor.Business.Master;
 using BelteDor.DataAccess;
 using BelteDor.DataAccess.Object.API;
+using Xunit;
+
+// All tests share one database, and GenerateID gives two callers that read its counter at the
+// same time the same id, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace BelteDor.Business.Tests
 {
