@@ -167,6 +167,7 @@ namespace BelteDor.Business
             carInfo.CarModelId = carModelId;
             carInfo.CarRegisFront = request.CarRegisFront;
             carInfo.CarRegisBack = request.CarRegisBack;
+            carInfo.IsActive = true;
             carInfo.CreateBy = user;
             carInfo.UpdateBy = user;
 
