@@ -36,7 +36,7 @@ namespace BelteDor.Business.Tests
         public void GridListsTheInsurersTasksWithTheirNames()
         {
             var accId = TestData.NewAccount();
-            var insId = Tasks.NewInsurer();
+            var insId = TaskData.NewInsurer();
             var taskId = Tasks.NewNa(accId, Tasks.NewCar(accId, insId));
 
             var grid = Grid("InsId", insId);
@@ -50,7 +50,7 @@ namespace BelteDor.Business.Tests
         public void ColumnSearchesNarrowTheGrid()
         {
             var accId = TestData.NewAccount();
-            var insId = Tasks.NewInsurer();
+            var insId = TaskData.NewInsurer();
             var na = Tasks.Read(Tasks.NewNa(accId, Tasks.NewCar(accId, insId)));
             var isp = Tasks.NewIsp(accId, insId, "AbC-12345");
             Tasks.SetStatus(isp, 1006);
@@ -76,7 +76,7 @@ namespace BelteDor.Business.Tests
         public void StatusCountsCoverTheWholeFilteredSetNotThePage()
         {
             var accId = TestData.NewAccount();
-            var insId = Tasks.NewInsurer();
+            var insId = TaskData.NewInsurer();
             var carId = Tasks.NewCar(accId, insId);
             foreach (var status in new[] { 1005, 1006, 1006, 1014, 1015, 1009, 1011 })
             {

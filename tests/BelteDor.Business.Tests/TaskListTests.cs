@@ -12,21 +12,9 @@ namespace BelteDor.Business.Tests
     /// <summary>Insurers, cars and tasks for the task list, grid, push and picture tests.</summary>
     internal static class Tasks
     {
-        public static string NewInsurer()
-        {
-            var id = TestData.Unique("I");
-            var repo = new Repository<Insurer>(new MyContext());
-            repo.Add(new Insurer { InsID = id, InsName = "ประกัน " + id, InsNameEn = "Insurer " + id, CreateDate = DateTime.Now });
-            repo.SaveChanges();
-            return id;
-        }
-
         public static int NewCar(string accId, string insId, string brandId = null)
         {
-            var front = TestData.Unique("ก").Substring(0, 8);
-            var saved = new CarInfoLogic(new MyContext()).SaveCar(new APICarInfoRequest { AccId = accId, CarId = 0, CarRegisFront = front, CarRegisBack = "1234", CarBrandId = brandId, CarPolicy = new APICarPolicy { PolicyInsId = insId, PolicyCode = TestData.Unique("POL-") } });
-            Assert.True(saved.StatusCode == "200", saved.SystemErrorMessage);
-            return new Repository<CarInfo>(new MyContext()).Find(c => c.CarRegisFront == front).Single().CarId;
+            return TaskData.NewCar(accId, TestData.Unique("ก").Substring(0, 8), "1234", insId, brandId: brandId);
         }
 
         public static string NewNa(string accId, int carId)
@@ -108,7 +96,7 @@ namespace BelteDor.Business.Tests
         {
             var accId = TestData.NewAccount();
             var naId = Tasks.NewNa(accId, Tasks.NewCar(accId, "IN0066"));
-            var cargoIns = Tasks.NewInsurer();
+            var cargoIns = TaskData.NewInsurer();
             var cargoId = Tasks.NewCargo(accId, cargoIns);
             Tasks.Submit(accId, cargoId, "CARGO");
 
@@ -125,7 +113,7 @@ namespace BelteDor.Business.Tests
         public void ADraftStaysOutOfTheListsUntilItIsSubmitted()
         {
             var accId = TestData.NewAccount();
-            var insId = Tasks.NewInsurer();
+            var insId = TaskData.NewInsurer();
             var ispId = Tasks.NewIsp(accId, insId);
             var cargoId = Tasks.NewCargo(accId, insId);
 

@@ -78,15 +78,15 @@ namespace BelteDor.Business.Tests
         {
             var insId = TestData.Unique("IT");
             var repo = new Repository<Insurer>(new MyContext());
-            repo.Add(new Insurer { InsID = insId, InsName = insId, InsNameEn = insId, IsActive = true, CreateDate = DateTime.Now });
+            repo.Add(new Insurer { InsID = insId, InsName = "ประกัน " + insId, InsNameEn = "Insurer " + insId, IsActive = true, CreateDate = DateTime.Now });
             repo.SaveChanges();
             return insId;
         }
 
-        public static int NewCar(string accId, string front, string back, string insId, string provinceCode = null, string owner = "Owner")
+        public static int NewCar(string accId, string front, string back, string insId, string provinceCode = null, string owner = "Owner", string brandId = null)
         {
             var policy = new APICarPolicy { PolicyInsId = insId, PolicyCode = "POL-" + insId, PolicyStartDate = "2024-01-01", PolicyEndDate = "2030-12-31", OwnerFirstName = owner };
-            var saved = new CarInfoLogic(new MyContext()).SaveCar(new APICarInfoRequest { AccId = accId, CarId = 0, CarRegisFront = front, CarRegisBack = back, CarRegisProvinceCode = provinceCode, CarPolicy = policy });
+            var saved = new CarInfoLogic(new MyContext()).SaveCar(new APICarInfoRequest { AccId = accId, CarId = 0, CarRegisFront = front, CarRegisBack = back, CarRegisProvinceCode = provinceCode, CarBrandId = brandId, CarPolicy = policy });
             Assert.True(saved.StatusCode == "200", saved.SystemErrorMessage);
             return new CarInfoLogic(new MyContext()).GetCarInfoByCarRegis(accId, front, back).CarId;
         }
