@@ -576,7 +576,7 @@ INSERT INTO "TaskProcess" ("TaskProcessId", "TaskProcessName", "TaskProcessNameE
 -- IN0045: the policy insurer LORRIRIAIntergrationLogic gives every car it adds.
 INSERT INTO "Insurer" ("InsID", "InsName", "InsNameEn", "Sort", "IsActive", "CreateDate", "CreateBy") VALUES
     ('IN0066', 'เบลเทดอร์', 'BelteDor', 1, true, localtimestamp, 'System'),
-    ('IN0045', 'ประกันชั้น 1 โครงการเราเป็นห่วง', 'Class 1 partner project', 2, true, localtimestamp, 'System');
+    ('IN0045', 'ประกันพันธมิตร', 'Partner insurer', 2, true, localtimestamp, 'System');
 
 INSERT INTO "TemplateESlip" ("InsId", "TaskTypeId", "NoticeTitle", "NoticeTitleEn", "MessageResponse", "MessageResponseEn", "CreateDate", "CreateBy", "UpdateDate", "UpdateBy") VALUES
     ('IN0066', 'K4K', 'เลขรับแจ้ง', 'Notice number', 'ได้รับข้อมูลแล้ว', 'Your claim has been received', localtimestamp, 'System', localtimestamp, 'System'),
