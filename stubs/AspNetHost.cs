@@ -1,3 +1,4 @@
+// Stand-in for the web API's ASP.NET request (HttpContext with Server.MapPath), used by tests and the example.
 using System;
 using System.IO;
 using System.Web;
