@@ -141,11 +141,15 @@ namespace BelteDor.Business.Master
                 {
 
                     var r_insurer = new Repository<Insurer>(_context);
-                    // For an existing insurer only the audit fields change; other values in obj
-                    // are not copied.
                     var insurer = r_insurer.Find(t => t.InsID == obj.InsID).FirstOrDefault();
                     if (insurer != null)
                     {
+                        insurer.InsName = obj.InsName;
+                        insurer.InsNameEn = obj.InsNameEn;
+                        insurer.InsTel = obj.InsTel;
+                        insurer.Logo = obj.Logo;
+                        insurer.Sort = obj.Sort;
+                        insurer.IsActive = obj.IsActive;
                         insurer.UpdateBy = user;
                         insurer.UpdateDate =  DateTime.Now; 
                         r_insurer.SaveChanges();

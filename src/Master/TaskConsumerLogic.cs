@@ -1004,12 +1004,11 @@ namespace BelteDor.Business.Master
                   result.Result.Tasks = ConvertTasksToAPITaskInfo(tasks);
                 }
 
-                // NextPage stays on the current page once this page reaches past the last record.
-                // Example: with 45 records and a page size of 20, page 2 gives 40, which is not
-                // greater than 45, so NextPage is 3. Page 3 gives 60, so NextPage stays at 3. With
-                // exactly 40 records, page 2 gives 40, which is not greater, so NextPage is still
-                // 3 even though page 3 is empty.
-                if (request.PageSize * request.PageIndex > result.Result.TotalRecord)
+                // NextPage stays on the current page once this page reaches the last record.
+                // Example: with 45 records and a page size of 20, page 2 gives 40, which is less
+                // than 45, so NextPage is 3. Page 3 gives 60, so NextPage stays at 3. With exactly
+                // 40 records, page 2 gives 40, so NextPage stays at 2.
+                if (request.PageSize * request.PageIndex >= result.Result.TotalRecord)
                 {
                     result.Result.NextPage = request.PageIndex;
                 }
@@ -1073,13 +1072,12 @@ namespace BelteDor.Business.Master
             {
 
                 DateTime sDate = DateTime.ParseExact(startDateSearch, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                // The end date is pushed to 23:59 of the given day so that tasks created during
-                // that day fall inside the range. Tasks stamped in the last minute of the day,
-                // after 23:59:00, are not included. Both dates must be in dd/MM/yyyy, or
+                // The range ends before the day after the end date, so that every task created
+                // during that day falls inside it. Both dates must be in dd/MM/yyyy, or
                 // ParseExact throws.
-                DateTime eDate = DateTime.ParseExact(endDateSearch + " 23:59", "dd/MM/yyyy HH:mm", CultureInfo.CurrentCulture); ;
+                DateTime eDate = DateTime.ParseExact(endDateSearch, "dd/MM/yyyy", CultureInfo.CurrentCulture).AddDays(1);
 
-                predicate = predicate.And(t => (t.CreateDate >= sDate && t.CreateDate <= eDate));
+                predicate = predicate.And(t => (t.CreateDate >= sDate && t.CreateDate < eDate));
             }
 
             string typeId = param.GetSearchValueByColumnName("TaskTypeId");
@@ -1142,16 +1140,14 @@ namespace BelteDor.Business.Master
             {
                 // A single value with no comma gives a one-element array, so one prefix and a list
                 // use the same Contains filter.
-                var prefixRefsSplit = prefixRef2.Split(',');
+                var prefixRefsSplit = prefixRef2.ToLower().Split(',');
                 // When the prefix search is exactly "999" and an exclusion list is supplied, the
                 // search inverts. Rows whose PrefixRef2 is in notInBranchConsumer are dropped. Any
-                // other value, including a comma list, keeps only rows whose lower-cased
-                // PrefixRef2 matches one of the split values.
+                // other value, including a comma list, keeps only rows whose PrefixRef2 matches one
+                // of the split values, in any case.
                 if (prefixRef2 == "999" && !string.IsNullOrEmpty(notInBranchConsumer)) {
                   
-                    prefixRefsSplit = notInBranchConsumer.Split(',');
-                    // The stored prefix is lower-cased but the split values are not, so list
-                    // entries only match when they are already lower case.
+                    prefixRefsSplit = notInBranchConsumer.ToLower().Split(',');
                     predicate = predicate.And(p => !prefixRefsSplit.Contains(p.PrefixRef2.ToLower()));
                 } else {
                     predicate = predicate.And(p => prefixRefsSplit.Contains(p.PrefixRef2.ToLower()));

@@ -17,17 +17,17 @@ namespace BelteDor.Business.Tests
         }
 
         [Fact]
-        public void AddedInsurerIsFoundAndAnEditOnlyStampsIt()
+        public void AddedInsurerIsFoundAndAnEditCopiesTheSentFields()
         {
             var id = NewInsurer();
+            var created = new InsurerLogic().GetInsurer(id).CreateDate;
 
-            var edited = new InsurerLogic().AddEditInsurer(new Insurer { InsID = id, InsName = "Other", IsActive = false }, "editor");
+            var edited = new InsurerLogic().AddEditInsurer(new Insurer { InsID = id, InsName = "Other", InsNameEn = "Other En", InsTel = "02-000", Logo = "other.png", Sort = 7, IsActive = false }, "editor");
 
             Assert.True(edited.Result, edited.Message);
-            var insurer = new InsurerLogic().GetInsurer(id);
-            Assert.Equal(new object[] { "ประกันภัย", true, "admin", "editor" }, new object[] { insurer.InsName, insurer.IsActive, insurer.CreateBy, insurer.UpdateBy });
-            Assert.NotNull(new InsurerLogic().GetInsurerById(id, true));
-            Assert.Null(new InsurerLogic().GetInsurerById(id, false));
+            var insurer = new InsurerLogic().GetInsurerById(id, false);
+            Assert.Equal(new object[] { "Other", "Other En", "02-000", "other.png", 7, false, "admin", created, "editor" }, new object[] { insurer.InsName, insurer.InsNameEn, insurer.InsTel, insurer.Logo, insurer.Sort, insurer.IsActive, insurer.CreateBy, insurer.CreateDate, insurer.UpdateBy });
+            Assert.Null(new InsurerLogic().GetInsurerById(id, true));
             Assert.Throws<InvalidOperationException>(() => new InsurerLogic().GetInsurer("missing"));
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BelteDor.Business.Master;
 using BelteDor.DataAccess;
+using BelteDor.DataAccess.Entity;
 using BelteDor.DataAccess.Object;
 using MideFen.Library;
 using MideFen.Library.Datatables;
@@ -55,7 +56,10 @@ namespace BelteDor.Business.Tests
             var isp = Tasks.NewIsp(accId, insId, "AbC-12345");
             Tasks.SetStatus(isp, 1006);
             var today = DateTime.Now.ToString("dd/MM/yyyy");
-            var yesterday = DateTime.Now.AddDays(-1).ToString("dd/MM/yyyy");
+            var yesterday = DateTime.Today.AddDays(-1).ToString("dd/MM/yyyy");
+            var context = new MyContext();
+            new Repository<Task>(context).Find(t => t.TaskId == na.TaskId).Single().CreateDate = DateTime.Today.AddSeconds(-30);
+            context.SaveChanges();
 
             Assert.Equal(new[] { isp }, Ids(Grid("InsId", insId, "TaskTypeId", "ISP")));
             Assert.Equal(new[] { isp }, Ids(Grid("InsId", insId, "TaskProcessId", "1006")));
@@ -64,10 +68,10 @@ namespace BelteDor.Business.Tests
             Assert.Equal(new[] { na.TaskId }, Ids(Grid("InsId", insId, "policyCode", na.PolicyCode.ToLower())));
             Assert.Equal(new[] { isp }, Ids(Grid("InsId", insId, "ref1", Tasks.Read(isp).Ref1.Substring(3))));
             Assert.Equal(new[] { isp }, Ids(Grid("InsId", insId, "ref2", "abc-1")));
-            Assert.Equal(new[] { isp }, Ids(Grid("InsId", insId, "prefixRef2", "xyz,abc")));
-            Assert.Equal(new[] { na.TaskId }, Ids(Grid(10, "abc", 1, "", "InsId", insId, "prefixRef2", "999")));
-            Assert.Equal(2, Grid("InsId", insId, "StartDate", today, "EndDate", today).data.Count);
-            Assert.Empty(Grid("InsId", insId, "StartDate", yesterday, "EndDate", yesterday).data);
+            Assert.Equal(new[] { isp }, Ids(Grid("InsId", insId, "prefixRef2", "xyz,ABC")));
+            Assert.Equal(new[] { na.TaskId }, Ids(Grid(10, "ABC", 1, "", "InsId", insId, "prefixRef2", "999")));
+            Assert.Equal(new[] { isp }, Ids(Grid("InsId", insId, "StartDate", today, "EndDate", today)));
+            Assert.Equal(new[] { na.TaskId }, Ids(Grid("InsId", insId, "StartDate", yesterday, "EndDate", yesterday)));
             Assert.Empty(Grid(10, "", 2, "IN0066", "InsId", insId).data);
             Assert.Equal(2, Grid(10, "", 1, "IN0066", "InsId", insId).data.Count);
         }

@@ -143,6 +143,7 @@ namespace BelteDor.Business.Tests
             Assert.Equal(new[] { 3, 2, 1, 2 }, new[] { first.TotalRecord, first.Tasks.Count, first.PreviousPage, first.NextPage });
             Assert.Equal(new[] { 3, 1, 1, 2 }, new[] { last.TotalRecord, last.Tasks.Count, last.PreviousPage, last.NextPage });
             Assert.Equal(Sorted(ids), Sorted(first.Tasks.Concat(last.Tasks).Select(t => t.TaskId).ToArray()));
+            Assert.Equal(1, List(accId, insId, null, 1, 3).NextPage);
         }
 
         [Theory]
