@@ -82,8 +82,6 @@ CREATE TABLE "CargoCauseOfLoss" (
     "CauseGroup" text,
     "Sort" integer,
     "IsActive" boolean,
-    "CreateDate" timestamp NOT NULL,
-    "UpdateDate" timestamp,
     PRIMARY KEY ("CauseId")
 );
 

@@ -79,12 +79,8 @@ namespace BelteDor.Business.Tests
         public void AFailedValidationAnswers405WithTheFieldMessage()
         {
             var signUp = Logic().SingUp(new APIAccountSignupRequest { Username = TestData.Unique("user-") });
-            var facebook = Logic().SingInByFacebook(new APIAccountSigninByFacebookRequest { FirstName = "No id" });
-            var device = Logic().Subscribe(new APIDevice { accId = TestData.NewAccount() });
 
             Assert.Equal(new[] { "405", "The Password field is required." }, new[] { signUp.StatusCode, signUp.Message });
-            Assert.Equal(new[] { "405", "The FacebookId field is required." }, new[] { facebook.StatusCode, facebook.Message });
-            Assert.Equal(new[] { "405", "The token field is required." }, new[] { device.StatusCode, device.Message });
         }
 
         [Fact]

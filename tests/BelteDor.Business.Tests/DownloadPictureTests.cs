@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using BelteDor.Business.Master;
 using BelteDor.Business.Utility;
 using BelteDor.DataAccess;
 using BelteDor.DataAccess.Entity;
@@ -16,27 +17,27 @@ namespace BelteDor.Business.Tests
         [Fact]
         public void ZipHoldsTheApprovedPicturesInOneFolderPerPictureGroup()
         {
-            var taskId = TestData.Unique("T");
             var damage = NewPictureType("Damage");
             var document = NewPictureType("Document");
             var province = TestData.Unique("P");
             var context = new MyContext();
             context.Set<Province>().Add(new Province { ProvinceCode = province, ProvinceName = "Nong Khai", CreateDate = DateTime.Now });
-            context.Set<Task>().Add(new Task
-            {
-                TaskId = taskId, AccId = new Guid(TestData.NewAccount()), TaskTypeId = "NA", TaskProcessId = 1005,
-                CarRegisFront = "AB-1", CarRegisBack = "23", CarRegisProvinceCode = province,
-                TaskPictures = new List<TaskPicture>
-                {
-                    Picture(damage, taskId + "/front.jpg", true, null),
-                    Picture(document, taskId + "/card.jpg", null, true),
-                    Picture(damage, taskId + "/refused.jpg", false, true),
-                    Picture(damage, taskId + "/removed.jpg", true, false),
-                    Picture(damage, null, true, true),
-                    Picture(damage, taskId + "/back.jpg", true, true),
-                }
-            });
             context.SaveChanges();
+            var accId = TestData.NewAccount();
+            var taskId = Tasks.NewNa(accId, TaskData.NewCar(accId, "AB-1", "23", "IN0066", province));
+            foreach (var picture in new[]
+            {
+                Picture(damage, taskId + "/front.jpg", true, null),
+                Picture(document, taskId + "/card.jpg", null, true),
+                Picture(damage, taskId + "/refused.jpg", false, true),
+                Picture(damage, taskId + "/removed.jpg", true, false),
+                Picture(damage, null, true, true),
+                Picture(damage, taskId + "/back.jpg", true, true),
+            })
+            {
+                picture.TaskId = taskId;
+                Assert.Equal("200", new TaskConsumerLogic(new MyContext()).saveTaskPicture(picture, null, "test").StatusCode);
+            }
             var dir = Path.Combine(Environment.GetEnvironmentVariable("PICTURE_DIR"), taskId);
             Directory.CreateDirectory(dir);
             foreach (var name in new[] { "front", "card", "back" })
@@ -77,7 +78,7 @@ namespace BelteDor.Business.Tests
 
         private static TaskPicture Picture(string type, string path, bool? approve, bool? active)
         {
-            return new TaskPicture { PictureTypeId = type, PicturePath = path, PictureApprove = approve, IsActive = active, CreateDate = DateTime.Now, UpdateDate = DateTime.Now };
+            return new TaskPicture { PictureTypeId = type, PicturePath = path, PictureApprove = approve, IsActive = active };
         }
     }
 }

@@ -6,7 +6,8 @@ using Xunit;
 
 namespace BelteDor.Business.Tests
 {
-    // Task ids come from one counter that two callers at once can read alike (GenerateID).
+    // Task ids come from one counter that two callers at once can read alike (GenerateID), so the
+    // tests run one at a time (TestData.cs).
     public class K4KAcceptTests
     {
         [Fact]

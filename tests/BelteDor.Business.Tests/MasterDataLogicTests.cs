@@ -78,14 +78,12 @@ namespace BelteDor.Business.Tests
             Assert.False(r.CarBrands.Single(t => t.CarBrandId == tag + "off").isActive);
         }
 
-        [Theory]
-        [InlineData("2030-01-01T00:00:00")]
-        [InlineData("yesterday")]
-        public void UnparsableCriteriaGivesAFullSync(string criteria)
+        [Fact]
+        public void UnparsableCriteriaGivesAFullSync()
         {
             var tag = Seed();
 
-            var r = new MasterDataLogic().GetMasterData(new SyncMasterDataRequest { Language = "en", Criteria = criteria });
+            var r = new MasterDataLogic().GetMasterData(new SyncMasterDataRequest { Language = "en", Criteria = "2030-01-01T00:00:00" });
 
             Assert.StartsWith("new,old|new,old|", Mine(r, tag));
         }

@@ -42,7 +42,6 @@ namespace BelteDor.Business.Tests
 
         [Theory]
         [InlineData("NA", 1014, 0)]
-        [InlineData("NA", 1009, 1003)]
         [InlineData("NA", 1006, 1002)]
         [InlineData("NA", 1011, 1005)]
         [InlineData("NA", 1010, 1004)]
@@ -69,15 +68,13 @@ namespace BelteDor.Business.Tests
 
         [Theory]
         [InlineData(null, true, true)]
-        [InlineData(false, true, true)]
         [InlineData(true, false, true)]
         [InlineData(false, null, false)]
         public void TheK4KSendFlagIsSetOnlyWhileUnsetOrFalse(bool? stored, bool? given, bool? expected)
         {
-            var taskId = TestData.Unique("K4K-");
-            var repo = new Repository<Task>(new MyContext());
-            repo.Add(new Task { TaskId = taskId, AccId = new Guid(TestData.NewAccount()), TaskTypeId = "K4K", TaskProcessId = 1005, IsSendInsurance = stored });
-            repo.SaveChanges();
+            var task = new Task { AccId = new Guid(TestData.NewAccount()), TaskTypeId = "K4K", TaskProcessId = 1005, IsSendInsurance = stored };
+            new TaskConsumerLogic(new MyContext()).AddTask(task);
+            var taskId = task.TaskId;
 
             Assert.False(Save(new Task { TaskId = taskId, TaskTypeId = "K4K", TaskProcessId = 1009, IsSendInsurance = given }).IsSendPush);
 

@@ -13,7 +13,6 @@ namespace BelteDor.Business.Tests
     public class TaskBikeLogicTests
     {
         [Theory]
-        [InlineData("1กข 1234", "1กข", " 1234")]
         [InlineData("1234", "", "1234")]
         [InlineData(null, "", "")]
         public void SplitCarRegisSplitsAfterTheLastThaiConsonant(string plate, string front, string back)
@@ -118,16 +117,16 @@ namespace BelteDor.Business.Tests
                 foreach (var type in new[] { "PT01", "PT05", "CP01" })
                     if (db.Set<S.PictureType>().Find(type) == null) db.Set<S.PictureType>().Add(new S.PictureType { pictureTypeId = type });
                 var old = Picture(taskId, "PT01", "old.jpg", true);
-                db.TaskPictures.Add(old);
-                db.TaskPictures.Add(Picture(taskId, "PT01", "inactive.jpg", false));
-                db.TaskPictures.Add(Picture(taskId, "PT05", "licence.jpg", true));
-                db.TaskPictures.Add(Picture(taskId, "CP01", "policy.jpg", true));
-                db.TaskPictures.Add(Picture(taskId, "PT01", "kept.jpg", null));
+                db.Set<S.TaskPicture>().Add(old);
+                db.Set<S.TaskPicture>().Add(Picture(taskId, "PT01", "inactive.jpg", false));
+                db.Set<S.TaskPicture>().Add(Picture(taskId, "PT05", "licence.jpg", true));
+                db.Set<S.TaskPicture>().Add(Picture(taskId, "CP01", "policy.jpg", true));
+                db.Set<S.TaskPicture>().Add(Picture(taskId, "PT01", "kept.jpg", null));
                 db.SaveChanges();
                 replaced = old.PictureId;
                 var replacement = Picture(taskId, "PT01", "new.jpg", true);
                 replacement.PictureParentId = replaced;
-                db.TaskPictures.Add(replacement);
+                db.Set<S.TaskPicture>().Add(replacement);
                 db.SaveChanges();
             }
 

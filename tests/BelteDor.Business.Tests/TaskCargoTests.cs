@@ -15,7 +15,7 @@ namespace BelteDor.Business.Tests
         {
             var causeId = TestData.Unique("G");
             var repo = new Repository<CargoCauseOfLoss>(new MyContext());
-            repo.Add(new CargoCauseOfLoss { CauseId = causeId, CauseName = "th" + causeId, CauseNameEn = "en" + causeId, IsActive = true, CreateDate = DateTime.Now });
+            repo.Add(new CargoCauseOfLoss { CauseId = causeId, CauseName = "th" + causeId, CauseNameEn = "en" + causeId, IsActive = true });
             repo.SaveChanges();
             return causeId;
         }

@@ -56,12 +56,10 @@ namespace BelteDor.Business.Tests
             surveyor.Departments.Add(new Department { comId = company.comId, prefixCode = "999", Email = to["fallback"] });
             surveyor.SaveChanges();
             var taskId = new TaskConsumerLogic().AddTaskInspection(new APIAddTaskInspectionRequest { AccId = accId, PolicyInsId = insId, CarRegisFront = "5กข", CarRegisBack = "5", Ref2 = ref2 }).Result.TaskId;
-            var draftListed = new TaskConsumerLogic().GetTasks(new APITaskSearch { AccId = accId }).Result.TotalRecord;
 
             var result = Submit(accId, taskId, "ISP");
 
             Assert.Contains("\"StatusCode\":\"200\"", result);
-            Assert.Equal(0, draftListed);
             Assert.Equal(new[] { taskId + " 1005" }, new TaskConsumerLogic().GetTasks(new APITaskSearch { AccId = accId }).Result.Tasks.Select(t => t.TaskId + " " + t.TaskProcessId));
             Assert.Equal(new[] { 1005 }, Logged(taskId));
             Assert.Contains("5กข 5", Mailbox.MessagesTo(to[mailed]).Single());

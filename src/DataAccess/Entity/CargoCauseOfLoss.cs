@@ -16,7 +16,5 @@ namespace BelteDor.DataAccess.Entity
         public string CauseGroup { get; set; }
         public int? Sort { get; set; }
         public bool? IsActive { get; set; }
-        public DateTime CreateDate { get; set; }
-        public DateTime? UpdateDate { get; set; }
     }
 }

@@ -19,10 +19,6 @@ namespace MideFen.DataAccess
 
         public DbSet<Task> Tasks { get; set; }
 
-        public DbSet<CarInfo> CarInfos { get; set; }
-
-        public DbSet<TaskPicture> TaskPictures { get; set; }
-
         public DbSet<SurveyorQRCodeTaskLog> SurveyorQRCodeTaskLogs { get; set; }
 
         public DbSet<Company> Companies { get; set; }

@@ -9,12 +9,6 @@ namespace MideFen.Library
         public static EntityValidationResult ValidateEntity<T>(T entity)
         {
             var errors = new List<ValidationResult>();
-            if (entity == null)
-            {
-                errors.Add(new ValidationResult("The request is required."));
-                return new EntityValidationResult(errors);
-            }
-
             var context = new ValidationContext(entity, null, null);
             Validator.TryValidateObject(entity, context, errors, true);
             return new EntityValidationResult(errors);

@@ -15,11 +15,6 @@ namespace MideFen.Business.Master
             _context = new SurveyorContext();
         }
 
-        public CompanyLogic(SurveyorContext context)
-        {
-            _context = context;
-        }
-
         /// <summary>
         /// Companies linked to the insurer, lowest comId first; an empty list when there are none.
         /// </summary>

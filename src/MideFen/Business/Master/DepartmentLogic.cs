@@ -15,11 +15,6 @@ namespace MideFen.Business.Master
             _context = new SurveyorContext();
         }
 
-        public DepartmentLogic(SurveyorContext context)
-        {
-            _context = context;
-        }
-
         /// <summary>
         /// The department of the company with this prefix code, or null when the company id is
         /// not a number, the prefix is empty or nothing matches.

@@ -15,11 +15,6 @@ namespace MideFen.Business.Master
             _context = new SurveyorContext();
         }
 
-        public SurveyorQRCodeTaskLogLogic(SurveyorContext context)
-        {
-            _context = context;
-        }
-
         /// <summary>
         /// True when a scan of this generate code has already been logged.
         /// </summary>

@@ -18,11 +18,6 @@ namespace MideFen.Business.Master
             _context = new SurveyorContext();
         }
 
-        public TaskLogic(SurveyorContext context)
-        {
-            _context = context;
-        }
-
         /// <summary>
         /// Returns the task with its car, pictures and the lookups the callers read, or null when
         /// no task has this id.
