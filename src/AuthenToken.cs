@@ -90,14 +90,14 @@ namespace BelteDor.Business
                 {
                     if (appSecret.isCreate)
                     {
-                        if (Configurator.BeltedorSecurityKey == null)
+                        if (Configurator.BeltedorSecurityKey == null || appSecret.user_secret == null)
                         {
                             //CreateToken
                             baseResult = CreateToken(user_key, app_key, password);
                         }
                         else
                         {
-                            baseResult.Result = Configurator.BeltedorSecurityKey;
+                            baseResult.Result = appSecret.user_secret;
                         }
                     }
                     else

@@ -351,7 +351,7 @@ namespace BelteDor.Business
 
             RequestK4KLog model = this.GetRequestK4KLogByTokenId(tokenId);
 
-            if (model != null)
+            if (model != null && model.MatchingToken != null)
             {
                 myModel = new APITaskK4KMatchingResponse();
                 RequestK4KLog modelParties = this.GetRequestK4KLogByTokenId(model.MatchingToken.ToString());
@@ -540,6 +540,7 @@ namespace BelteDor.Business
                             else
                             {
                                 result.DataNotFound("");
+                                result.Result = new K4KResult();
                                 result.Result.result = new Result();
                                 result.Result.result.success = "false";
                                 result.Result.result.message = "not data";
@@ -786,7 +787,7 @@ namespace BelteDor.Business
                     sendMail.mailSendFrom = userMail;
 
 
-                    String[] emailReceiverList = emailConfig.Emailconfig.Split(';');
+                    String[] emailReceiverList = emailConfig.Emailconfig.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                     if (emailReceiverList.Length > 0)
                     {
                         sendMail.ToUsers = new System.Net.Mail.MailAddressCollection();
@@ -848,7 +849,7 @@ namespace BelteDor.Business
 
 
 
-                    String[] emailReceiverList = emailConfig.Emailconfig.Split(';');
+                    String[] emailReceiverList = emailConfig.Emailconfig.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                     if (emailReceiverList.Length > 0)
                     {
                         sendMail.ToUsers = new System.Net.Mail.MailAddressCollection();

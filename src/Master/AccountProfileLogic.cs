@@ -861,18 +861,18 @@ namespace BelteDor.Business.Master
                         return result;
                     }
 
-                    if (accProfile.IsVerify.HasValue && accProfile.IsVerify.Value == false)
+                    if (accProfile.IsVerify.HasValue && accProfile.IsVerify.Value == true)
                     {
-                        //verify = false
-                        accProfile.Email = request.Email;
+                        //verify = true
                         if (accProfile.Email != request.Email)
                         {
                             accProfile.IsVerify = false;
                         }
+                        accProfile.Email = request.Email;
                     }
                     else
                     {
-                        //verify = true
+                        //verify = false
                         accProfile.Email = request.Email;
                     }
 

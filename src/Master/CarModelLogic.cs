@@ -92,9 +92,8 @@ namespace BelteDor.Business.Master
             Repository<CarModel> repoCarModel = new Repository<CarModel>(_context);
             var query = repoCarModel.GetQuery();
 
-            // SingleOrDefault throws if the brand has more than one model, and returns null if it
-            // has none.
-            return query.Where(t => (t.CarBrand.BrandId == Id)).SingleOrDefault();
+            // The first model of the brand, or null if it has none.
+            return query.Where(t => (t.CarBrand.BrandId == Id)).FirstOrDefault();
         }
 
         public CarModel GetCarModelByModelName(string brandId, string modelName)

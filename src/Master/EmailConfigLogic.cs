@@ -34,7 +34,11 @@ namespace BelteDor.Business.Master
             var r_EmailConfig = new Repository<EmailConfig>(_context);
             var ret = new List<EmailConfig>();
             IQueryable<EmailConfig> query = r_EmailConfig.GetQuery();
-            // The insId argument is never applied here, so every row of every insurer is returned.
+            // Both null and empty insId skip the insurer filter and return the rows of every insurer.
+            if (!String.IsNullOrEmpty(insId))
+            {
+                query = query.Where(t => t.InsId == insId);
+            }
             return query.ToList();
         }
         public EmailConfig GetEmailConfigById(int id)

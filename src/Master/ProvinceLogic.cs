@@ -53,7 +53,7 @@ namespace BelteDor.Business.Master
                     isActive = t.IsActive,
                 }).ToList();
             else
-                return query.Where(x => (x.UpdateDate ?? x.CreateDate) > lastSyncedDateTime.Value && x.IsActive == true)
+                return query.Where(x => (x.UpdateDate ?? x.CreateDate) > lastSyncedDateTime.Value)
                     .OrderBy(x => x.UpdateDate ?? x.CreateDate)
                     .Select(t => new SyncProvince()
                     {

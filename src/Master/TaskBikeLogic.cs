@@ -176,6 +176,11 @@ namespace BelteDor.Business.Master
                     var carInfo = task.CarInfo;
                     //จะต้อง convert ให้เป็น ConsumerCarInfo ---มี comment สาเหตุที่ถึงได้ convert ไว้ด้านล่าง method
                     var consumerCarInfo = ConvertCarInfoToConsumerCarInfo(carInfo, task, dataAccount);
+                    if (consumerCarInfo == null)
+                    {
+                        result.DataNotFound("");
+                        return result;
+                    }
                     //คน subcase 16 เวลา apply นโยบาย เขาใช้ First Partyname ดังนั้ำจะได้ Aaccdient ของ user คนนึง เข้ามาติด task ของอีกคน
                     //ดังนั้น ตรง check policy นั้น จะต้อง bypass condition ของ task ต้ิง
                     var isDuplicateCar = carInfoLogic.IsDuplicateCar(new APICarInfoRequest()
@@ -221,8 +226,8 @@ namespace BelteDor.Business.Master
                     }
 
                     // The commit happens before the scan log is written, so the log is outside the
-                    // transaction; a failure while writing the log still reaches the catch and
-                    // calls Rollback on a transaction that has already been committed.
+                    // transaction; a failure while writing the log reaches the catch after the
+                    // commit, with Result already true.
                     dbContextTransaction.Commit();
                     result.Result = true;
 
@@ -242,9 +247,9 @@ namespace BelteDor.Business.Master
                 }
                 catch (Exception ex)
                 {
-                    // Every exception rolls back the transaction and is reported through
-                    // SystemError, so the caller gets a result and not a throw.
-                    dbContextTransaction.Rollback();
+                    // Every exception is reported through SystemError, so the caller gets a result
+                    // and not a throw; only a transaction not yet committed is rolled back.
+                    if (result.Result != true) dbContextTransaction.Rollback();
                     result.SystemError(ex);
                 }
             }
@@ -257,8 +262,7 @@ namespace BelteDor.Business.Master
         public DataAccess.Entity.CarInfo ConvertCarInfoToConsumerCarInfo(MideFen.DataAccess.Entity.CarInfo carInfo, MideFen.DataAccess.Entity.Task task, DataAccess.Entity.AccountProfile dataAccount)
         {
             var consumerName = dataAccount.FirstName + " " + dataAccount.LastName;
-            // A null car returns null, and the caller then dereferences consumerCarInfo, so a task
-            // without CarInfo fails in the caller's catch.
+            // A null car returns null, and the caller then reports the task as not found.
             if (carInfo == null) return null;
 
             var consumerCarInfo = new DataAccess.Entity.CarInfo();

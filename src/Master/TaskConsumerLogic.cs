@@ -231,6 +231,9 @@ namespace BelteDor.Business.Master
                             task.CarRegisFront = carInfo.CarRegisFront;
                             task.CarRegisBack = carInfo.CarRegisBack;
                             task.CarRegisProvinceCode = carInfo.CarRegisProvinceCode;
+                            task.InsId = carInfo.CarPolicy != null ? carInfo.CarPolicy.PolicyInsId : null;
+                            task.CarBrandId = carInfo.CarBrandId;
+                            task.CarModelId = carInfo.CarModelId;
 
                             // Existing causes are removed when their Id is no longer in the
                             // request. A null request list therefore removes them all.
@@ -340,10 +343,7 @@ namespace BelteDor.Business.Master
                         var task = new Task();
                         task.AccId = Guid.Parse(request.AccId);
                         task.TaskTypeId = TaskTypeNAId;
-                        // Unlike the policy fields below, InsId reads CarPolicy without a null
-                        // check, so an NA request for a car with no policy fails here and is
-                        // rolled back.
-                        task.InsId = carInfo.CarPolicy.PolicyInsId;
+                        task.InsId = carInfo.CarPolicy != null ? carInfo.CarPolicy.PolicyInsId : null;
                         task.AccidentDate = request.AccidentDateTime.ConvertStringToDateTime("yyyy-MM-dd HH:mm:ss");
                         task.Latitude = request.Latitude;
                         task.Longitude = request.Longitude;
@@ -1352,8 +1352,8 @@ namespace BelteDor.Business.Master
                         if (response.StatusCode == System.Net.HttpStatusCode.OK)
                         {
                             JavaScriptSerializer serializer = new JavaScriptSerializer();
-                            // An empty 200 body leaves result as the default object, so Result may
-                            // be null when the next line reads Result.result.
+                            // An empty 200 body leaves result as the default object, so Result is
+                            // made before it is marked not found.
                             if (response.ResponseContent != "")
                             {
                                 result = serializer.Deserialize<BaseResult<K4KResult>>(response.ResponseContent);
@@ -1389,6 +1389,7 @@ namespace BelteDor.Business.Master
                             else
                             {
                                 result.DataNotFound("");
+                                result.Result = new K4KResult();
                                 result.Result.result = new Result() { success = "false", message = "not data" };
                             }
                         }
@@ -1446,7 +1447,7 @@ namespace BelteDor.Business.Master
                             AccidentTime = item.AccidentDate.ConvertDateTimeToString("HH:mm", _language),
                             CarBrandName = CarInfoLogic.GetCarBrandNameByCarBrand(item.CarBrand),
                             CarModelName = CarInfoLogic.GetCarModelNameByCarModel(item.CarModel),
-                            CarRegisProvinceName = item.CarInfo != null ? CarInfoLogic.GetCarRegisProvinceNameByCarRegisProvince(item.CarRegisProvince,_language) : "",
+                            CarRegisProvinceName = item.CarRegisProvince != null ? CarInfoLogic.GetCarRegisProvinceNameByCarRegisProvince(item.CarRegisProvince,_language) : "",
                             CarRegisBack = item.CarRegisBack,
                             CarRegisFront = item.CarRegisFront,
                             InsurerName = CarInfoLogic.GetInsurerNameByInsurer(item.Insurer, _language),
@@ -2674,7 +2675,7 @@ namespace BelteDor.Business.Master
                     mail.mailSendFrom = Configurator.MailUser;
 
                     // To User
-                    var toMailAddress = department.Email.Split(';');
+                    var toMailAddress = department.Email.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                     if (toMailAddress.Length != 0)
                     {
                         mail.ToUsers = new System.Net.Mail.MailAddressCollection();

@@ -18,10 +18,9 @@ namespace BelteDor.Business.Utility
     public class DownloadPicture
     {
         /// <summary>
-        /// Static, so every instance shares the id passed to the most recent constructor call, and
-        /// the static getTaskList reads that same value.
+        /// The id passed to this instance's constructor, which getTaskList reads.
         /// </summary>
-        private static string _taskId;
+        private string _taskId;
        
 
         public DownloadPicture(string id)
@@ -194,7 +193,7 @@ namespace BelteDor.Business.Utility
 
 
         // General function
-        private static BelteDor.DataAccess.Entity.Task getTaskList()
+        private BelteDor.DataAccess.Entity.Task getTaskList()
         {
             var TaskConsumerLogic = new TaskConsumerLogic("th");
             var data = new BelteDor.DataAccess.Entity.Task();

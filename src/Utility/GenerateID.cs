@@ -35,12 +35,14 @@ namespace BelteDor.Business.Utility
             try
             {
                 Repository<BelteDor.DataAccess.Entity.Running> _runningRepo = new Repository<BelteDor.DataAccess.Entity.Running>(_context);
+                // Touching the counter rows first locks them until the caller's transaction ends, so
+                // a second caller waits here and then reads the advanced number.
+                _context.Database.ExecuteSqlCommand("UPDATE [Running] SET [RunningNo] = [RunningNo] WHERE [Running_type] = @p0 AND [IsActive] = 1", type_id);
                 Running _running = _runningRepo.GetQuery().Where(t => t.Running_type == type_id && t.IsActive == true).OrderByDescending(t => t.Id).FirstOrDefault();
 
                 if (_running != null)
                 {
                     // The id is built from RunningNo + 1 and then the stored counter is advanced.
-                    // Two callers that read the same row before either one saves get the same id.
                     _newID = this.CreateNewID(_running,company_code,task_type);
 
                     _running.RunningNo = _running.RunningNo + 1;
@@ -91,7 +93,7 @@ namespace BelteDor.Business.Utility
 
                     // These conditions are always true, so each Replace always runs. A null Prefix
                     // or code makes Replace remove the token instead of throwing.
-                    if (!running.Prefix.Equals(null) || !running.Equals(""))
+                    if (running.Prefix != null || !running.Equals(""))
                     {
                         sNewID = sNewID.Replace("[P]", running.Prefix);
                     }

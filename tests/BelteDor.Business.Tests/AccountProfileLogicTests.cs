@@ -27,7 +27,7 @@ namespace BelteDor.Business.Tests
         }
 
         [Fact]
-        public void VerifyEmailMailsATokenLinkThatMarksTheAccountVerified()
+        public void VerifyEmailMailsATokenLinkThatMarksTheAccountVerifiedUntilTheEmailChanges()
         {
             var accId = TestData.NewAccount();
             var email = Guid.NewGuid().ToString("N") + "@mail.test";
@@ -41,6 +41,10 @@ namespace BelteDor.Business.Tests
             Assert.True(verified.StatusCode == "200", verified.SystemErrorMessage);
             Assert.True(new AccountProfileLogic(new MyContext()).GetAccountProfileById(accId).IsVerify == true);
             Assert.Equal("408", new AccountProfileLogic(new MyContext()).UpdateVerifyEmail(token).StatusCode);
+            Logic().SaveUserInfoForAPI(new APIAccountInfo { AccId = accId, Email = Logic().GetAccountProfileById(accId).Email });
+            Assert.True(Logic().GetAccountProfileById(accId).IsVerify == true);
+            Logic().SaveUserInfoForAPI(new APIAccountInfo { AccId = accId, Email = "new-" + email });
+            Assert.False(Logic().GetAccountProfileById(accId).IsVerify == true);
         }
 
         private static AccountProfileLogic Logic()

@@ -16,17 +16,21 @@ namespace BelteDor.Business.Tests
         }
 
         [Fact]
-        public void GetTokenGivesTheSameTokenAgainUntilCreateTokenStoresANewOne()
+        public void GetTokenGivesEachAppItsOwnTokenAgainUntilCreateTokenStoresANewOne()
         {
             var app = NewAppSecret(true, null);
+            var other = NewAppSecret(true, null);
 
             var first = new AuthenToken(new MyContext()).GetToken(app.user_key, app.app_id, app.password);
+            var otherToken = new AuthenToken(new MyContext()).GetToken(other.user_key, other.app_id, other.password);
             var second = new AuthenToken(new MyContext()).GetToken(app.user_key, app.app_id, app.password);
             var created = new AuthenToken(new MyContext()).CreateToken(app.user_key, app.app_id, app.password);
 
             Assert.Equal("200", first.StatusCode);
             Assert.False(string.IsNullOrEmpty(first.Result));
             Assert.Equal(first.Result, second.Result);
+            Assert.NotEqual(first.Result, otherToken.Result);
+            Assert.Equal(otherToken.Result, new Repository<AppSecret>(new MyContext()).First(t => t.id == other.id).user_secret);
             Assert.Equal(created.Result, new Repository<AppSecret>(new MyContext()).First(t => t.id == app.id).user_secret);
             Assert.Equal(created.Result, new AuthenToken(new MyContext()).GetToken(app.user_key, app.app_id, app.password).Result);
         }

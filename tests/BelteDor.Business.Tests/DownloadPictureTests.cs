@@ -44,12 +44,14 @@ namespace BelteDor.Business.Tests
                 File.WriteAllText(Path.Combine(dir, name + ".jpg"), name);
 
             var download = new DownloadPicture(taskId);
+            var otherAccId = TestData.NewAccount();
+            var other = new DownloadPicture(Tasks.NewNa(otherAccId, TaskData.NewCar(otherAccId, "ZZ", "9", "IN0066")));
             var saved = new MemoryStream();
             download.CreateZip().Save(saved);
             saved.Position = 0;
             var entries = ZipFile.Read(saved).Entries.ToDictionary(e => e.FileName, e => e.IsDirectory ? null : Read(e));
 
-            Assert.Equal("AB123_NongKhai.zip", download.getArchiveName());
+            Assert.Equal(new[] { "AB123_NongKhai.zip", "ZZ9_.zip" }, new[] { download.getArchiveName(), other.getArchiveName() });
             var folder = "AB123_NongKhai/";
             Assert.Equal(new Dictionary<string, string>
             {

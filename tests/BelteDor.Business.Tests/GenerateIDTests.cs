@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using BelteDor.Business.Utility;
 using BelteDor.DataAccess;
 using BelteDor.DataAccess.Entity;
@@ -9,11 +10,11 @@ namespace BelteDor.Business.Tests
 {
     public class GenerateIDTests
     {
-        private static int AddRunning(string format, bool isYear, int runningNo = 41, int lengthNumber = 5)
+        private static int AddRunning(string format, bool isYear, int runningNo = 41, int lengthNumber = 5, string prefix = "P")
         {
             var type = 1000 + new Random().Next(1000000);
             var repo = new Repository<Running>(new MyContext());
-            repo.Add(new Running { Running_type = type, Running_format = format, Prefix = "P", RunningNo = runningNo, LengthNumber = lengthNumber, IsYear = isYear, IsActive = true, UpdateDate = DateTime.Now });
+            repo.Add(new Running { Running_type = type, Running_format = format, Prefix = prefix, RunningNo = runningNo, LengthNumber = lengthNumber, IsYear = isYear, IsActive = true, UpdateDate = DateTime.Now });
             repo.SaveChanges();
             return type;
         }
@@ -30,11 +31,29 @@ namespace BelteDor.Business.Tests
         }
 
         [Fact]
-        public void DateTokensStayWithoutIsYearAndALongNumberIsNotCut()
+        public void DateTokensStayWithoutIsYearANullPrefixIsDroppedAndALongNumberIsNotCut()
         {
-            var type = AddRunning("[T][YYYY][N]", false, 12345, 2);
+            var type = AddRunning("[P][T][YYYY][N]", false, 12345, 2, null);
 
             Assert.Equal("ISP[YYYY]12346", new GenerateID(new MyContext()).GetNewID(type, "", "ISP"));
+        }
+
+        [Fact]
+        public void ACallerThatReadsWhileAnotherTransactionHoldsTheCounterGetsTheNextNumber()
+        {
+            var type = AddRunning("[N]", false);
+            var first = new MyContext();
+            var transaction = first.Database.BeginTransaction();
+            var firstId = new GenerateID(first).GetNewID(type);
+
+            string secondId = null;
+            var second = new Thread(() => secondId = new GenerateID(new MyContext()).GetNewID(type));
+            second.Start();
+            Thread.Sleep(500);
+            transaction.Commit();
+            second.Join();
+
+            Assert.Equal(new[] { "00042", "00043" }, new[] { firstId, secondId });
         }
 
         [Fact]

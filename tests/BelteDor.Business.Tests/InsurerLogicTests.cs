@@ -62,14 +62,14 @@ namespace BelteDor.Business.Tests
             var failed = new EmailConfigLogic().SaveEmailConfig(new List<EmailConfig> { edit("lost@ins.test"), isp(), null }, "admin");
             Assert.Equal(new[] { "old@ins.test" }, new EmailConfigLogic().GetEmailConfigByInsureId(id).Select(t => t.Emailconfig));
 
-            var saved = new EmailConfigLogic().SaveEmailConfig(new List<EmailConfig> { edit("new@ins.test"), isp() }, "editor");
+            var saved = new EmailConfigLogic().SaveEmailConfig(new List<EmailConfig> { edit("new@ins.test"), isp(), new EmailConfig { InsId = NewInsurer(), TaskTypeId = "NA", Emailconfig = "other@ins.test" } }, "editor");
             Assert.True(!failed.Result && saved.Result, saved.Message);
             Assert.Equal(new[] { "isp@ins.test", "new@ins.test" }, new EmailConfigLogic().GetEmailConfigByInsureId(id).Select(t => t.Emailconfig).OrderBy(m => m));
             var row = new EmailConfigLogic().GetEmailConfigById(na.Id);
             Assert.Equal(new[] { "new@ins.test", "admin", "editor" }, new[] { row.Emailconfig, row.CreateBy, row.UpdateBy });
             Assert.Null(new EmailConfigLogic().GetEmailConfigByInsureIdAndTaskTypeId(id, "ISP"));
             Assert.Equal(id, new EmailConfigLogic().GetEmailConfigByInsurer(id).InsID);
-            Assert.Contains(new EmailConfigLogic().GetEmailConfigList(id), t => t.Id == na.Id);
+            Assert.Equal(new[] { "isp@ins.test", "new@ins.test" }, new EmailConfigLogic().GetEmailConfigList(id).Select(t => t.Emailconfig).OrderBy(m => m));
         }
 
         [Fact]

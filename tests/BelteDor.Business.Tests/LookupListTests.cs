@@ -87,12 +87,14 @@ namespace BelteDor.Business.Tests
             var db = new MyContext();
             db.Set<CarBrand>().Add(new CarBrand { BrandId = tag, Sort = 1, IsActive = true, CreateDate = DateTime.Now });
             db.Set<CarModel>().Add(new CarModel { CarModelId = tag + "m", CarBrandId = tag, IsActive = true, CreateDate = DateTime.Now });
+            db.Set<CarModel>().Add(new CarModel { CarModelId = tag + "n", CarBrandId = tag, IsActive = false, CreateDate = DateTime.Now });
             db.Set<CarModel>().Add(new CarModel { CarModelId = tag + "x", IsActive = true, CreateDate = DateTime.Now });
             db.Set<CauseOfLoss>().Add(new CauseOfLoss { CauseId = tag + "1", CreateDate = DateTime.Now });
             db.Set<CauseOfLoss>().Add(new CauseOfLoss { CauseId = tag + "2", CreateDate = DateTime.Now });
             db.SaveChanges();
 
             Assert.Equal(new[] { tag + "m" }, new CarModelLogic().GetCarModelList(true, tag).Select(t => t.CarModelId));
+            Assert.Equal(tag, new CarModelLogic().getCarModelByBrandId(tag).CarBrandId);
             Assert.Equal(new[] { tag + "2" }, new CauseOfLossLogic().GetCauseOfLoss(tag + "2").Select(t => t.CauseId));
             Assert.Equal(2, new CauseOfLossLogic().GetCauseOfLoss().Count(t => t.CauseId.StartsWith(tag)));
         }

@@ -72,8 +72,7 @@ namespace BelteDor.Business.Tests
 
             var r = new MasterDataLogic().GetMasterData(new SyncMasterDataRequest { Criteria = "2030-01-01 00:00:00" });
 
-            // Provinces leave inactive ones out of a delta too.
-            Assert.Equal("new,off|new,off|new,off|new,off|new,off|new|new,off|new,off", Mine(r, tag));
+            Assert.Equal("new,off|new,off|new,off|new,off|new,off|new,off|new,off|new,off", Mine(r, tag));
             Assert.Equal("ชน|หน้ารถ|ทดสอบ|ประกัน|ชาย|ไทย", Names(r, tag));
             Assert.False(r.CarBrands.Single(t => t.CarBrandId == tag + "off").isActive);
         }

@@ -73,18 +73,27 @@ namespace BelteDor.Business.Tests
         }
 
         [Fact]
-        public void UnknownCodeIsNotFoundAndTaskWithoutCarIsASystemErrorLeavingNoCar()
+        public void UnknownCodeAndTaskWithoutCarAreNotFoundLeavingNoCarAndAFailedLogIsASystemError()
         {
             var accId = TestData.NewAccount();
             var taskWithoutCar = NewSurveyorTask(null, "IN0066");
+            var loggedAccId = TestData.NewAccount();
+            var taskId = NewSurveyorTask(new S.CarInfo { carRegis = "6กข 6666" }, "IN0066");
 
             var unknown = Scan(accId, TestData.Unique("none") + "|x");
             var withoutCar = Scan(accId, taskWithoutCar);
+            BaseResult<bool?> logFailed;
+            using (var db = new SurveyorContext())
+            {
+                db.Database.ExecuteSqlCommand("ALTER TABLE \"PK_SurveyorQRCodeTaskLog\" RENAME TO \"LogOff\"");
+                try { logFailed = Scan(loggedAccId, taskId); }
+                finally { db.Database.ExecuteSqlCommand("ALTER TABLE \"LogOff\" RENAME TO \"PK_SurveyorQRCodeTaskLog\""); }
+            }
 
-            Assert.Equal("404", unknown.StatusCode);
-            Assert.Equal("500", withoutCar.StatusCode);
+            Assert.Equal(new[] { "404", "404", "500" }, new[] { unknown.StatusCode, withoutCar.StatusCode, logFailed.StatusCode });
             Assert.Empty(new CarInfoLogic(new MyContext()).GetCarsByAccId(accId).Result.Cars);
             Assert.Equal(0, ScanLogs(taskWithoutCar));
+            Assert.Single(new CarInfoLogic(new MyContext()).GetCarsByAccId(loggedAccId).Result.Cars);
         }
 
         [Fact]

@@ -58,7 +58,6 @@ namespace BelteDor.Business.Tests
         }
     }
 
-    // GenerateID gives callers that run at once the same id, so the tests run one at a time (TestData.cs).
     public class TaskListTests
     {
         private static APITasksResponse List(string accId, string insId = null, string taskTypeId = null, int page = 0, int size = 0, string criteria = null)

@@ -34,7 +34,7 @@ namespace BelteDor.Business.Tests
         }
 
         [Fact]
-        public void NaRequestNeedsACarOfTheAccountWithAPolicy()
+        public void NaRequestNeedsACarOfTheAccountWithOrWithoutAPolicy()
         {
             var accId = TestData.NewAccount();
             var bare = new CarInfo { AccId = Guid.Parse(accId), CarRegisFront = "9ฮฮ", CarRegisBack = "1", IsActive = true };
@@ -42,28 +42,33 @@ namespace BelteDor.Business.Tests
             repo.Add(bare);
             repo.SaveChanges();
 
-            Assert.Equal("500", new TaskConsumerLogic().AddTaskNa(NaRequest(accId, bare.CarId)).StatusCode);
+            var withoutPolicy = new TaskConsumerLogic().AddTaskNa(NaRequest(accId, bare.CarId));
+            Assert.True(withoutPolicy.StatusCode == "200", withoutPolicy.SystemErrorMessage);
+            Assert.Equal(new[] { null, "" }, new[] { new TaskConsumerLogic().GetTaskById(withoutPolicy.Result.TaskId).InsId, new TaskConsumerLogic().GetTaskById(withoutPolicy.Result.TaskId).PolicyCode });
             Assert.Equal("500", new TaskConsumerLogic().AddTaskNa(NaRequest(accId, TaskData.NewCar(TestData.NewAccount(), "8ฮฮ", "2", "IN0066"))).StatusCode);
             Assert.Equal("405", new TaskConsumerLogic().AddTaskNa(new APIAddTaskNaRequest { AccId = accId }).StatusCode);
-            Assert.False(new MyContext().Set<Task>().Any(t => t.AccId == bare.AccId));
+            Assert.Equal(1, new MyContext().Set<Task>().Count(t => t.AccId == bare.AccId));
         }
 
         [Fact]
-        public void UpdateNaRemovesCausesMissingFromTheRequestAndAddsThoseWithIdZero()
+        public void UpdateNaRemovesCausesMissingFromTheRequestAddsThoseWithIdZeroAndTakesTheNewCar()
         {
             var accId = TestData.NewAccount();
             var carId = TaskData.NewCar(accId, "1กง", "77", "IN0066");
+            string insId = TaskData.NewInsurer(), brandId = Devices.NewBrand();
+            var newCarId = TaskData.NewCar(accId, "2กง", "88", insId, brandId: brandId);
             string a = TaskData.NewCause(), b = TaskData.NewCause(), c = TaskData.NewCause();
             var taskId = new TaskConsumerLogic().AddTaskNa(NaRequest(accId, carId, a, b)).Result.TaskId;
             var kept = new TaskConsumerLogic().GetTaskNaDetail(accId, taskId).Result.ClaimCauseOfLosses.Single(x => x.CauseId == a);
-            var update = new APIUpdateTaskNaRequest { AccId = accId, TaskId = taskId, CarId = carId, AccidentDesc = "Hail", ClaimCauseOfLosses = new List<APIClaimCauseOfLoss> { kept, new APIClaimCauseOfLoss { CauseId = c } } };
+            var update = new APIUpdateTaskNaRequest { AccId = accId, TaskId = taskId, CarId = newCarId, AccidentDesc = "Hail", ClaimCauseOfLosses = new List<APIClaimCauseOfLoss> { kept, new APIClaimCauseOfLoss { CauseId = c } } };
 
             var updated = new TaskConsumerLogic().UpdateTaskNa(update);
             var causes = new TaskConsumerLogic().GetTaskNaDetail(accId, taskId).Result.ClaimCauseOfLosses;
 
             Assert.True(updated.StatusCode == "200", updated.SystemErrorMessage);
             Assert.Equal(new[] { kept.Id + a, "new" + c }, causes.OrderBy(x => x.Id).Select(x => (x.Id == kept.Id ? x.Id.ToString() : "new") + x.CauseId));
-            Assert.Equal("Hail", new TaskConsumerLogic().GetTaskById(taskId).AccidentDesc);
+            var task = new TaskConsumerLogic().GetTaskById(taskId);
+            Assert.Equal(new[] { "Hail", "2กง", insId, brandId }, new[] { task.AccidentDesc, task.CarRegisFront, task.InsId, task.CarBrandId });
             update.AccId = TestData.NewAccount();
             Assert.Equal("404", new TaskConsumerLogic().UpdateTaskNa(update).StatusCode);
         }

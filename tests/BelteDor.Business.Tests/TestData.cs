@@ -4,8 +4,9 @@ using BelteDor.DataAccess;
 using BelteDor.DataAccess.Object.API;
 using Xunit;
 
-// All tests share one database, and GenerateID gives two callers that read its counter at the
-// same time the same id, so the tests run one at a time.
+// All tests share one database, GenerateID gives two callers outside a transaction that read its
+// counter at the same time the same id, and a scan test renames a table for a moment, so the tests
+// run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace BelteDor.Business.Tests
