@@ -44,7 +44,8 @@ namespace BelteDor.Business.Tests
 
             var withoutPolicy = new TaskConsumerLogic().AddTaskNa(NaRequest(accId, bare.CarId));
             Assert.True(withoutPolicy.StatusCode == "200", withoutPolicy.SystemErrorMessage);
-            Assert.Equal(new[] { null, "" }, new[] { new TaskConsumerLogic().GetTaskById(withoutPolicy.Result.TaskId).InsId, new TaskConsumerLogic().GetTaskById(withoutPolicy.Result.TaskId).PolicyCode });
+            var task = new TaskConsumerLogic().GetTaskById(withoutPolicy.Result.TaskId);
+            Assert.Equal(new[] { null, "" }, new[] { task.InsId, task.PolicyCode });
             Assert.Equal("500", new TaskConsumerLogic().AddTaskNa(NaRequest(accId, TaskData.NewCar(TestData.NewAccount(), "8ฮฮ", "2", "IN0066"))).StatusCode);
             Assert.Equal("405", new TaskConsumerLogic().AddTaskNa(new APIAddTaskNaRequest { AccId = accId }).StatusCode);
             Assert.Equal(1, new MyContext().Set<Task>().Count(t => t.AccId == bare.AccId));
