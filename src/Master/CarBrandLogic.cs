@@ -66,8 +66,8 @@ namespace BelteDor.Business.Master
             if (sorting == null)
             {
                 sorting = new SortingCriteria();
-                sorting.Add(new SortBy() { Name = "Sort", Direction = SortDirection.Asc});
-                sorting.Add(new SortBy() { Name = "BrandName", Direction = SortDirection.Asc });
+                sorting.Add(new SortBy() { Name = "Sort", Direction = SortDirection.Ascending});
+                sorting.Add(new SortBy() { Name = "BrandName", Direction = SortDirection.Ascending });
             }
             query = query.Where(filter).OrderBy(sorting);
             _data = query.ToList(); 

@@ -85,8 +85,8 @@ namespace BelteDor.Business.Master
             if (sorting == null)
             {
                 sorting = new SortingCriteria();
-                sorting.Add(new SortBy() { Name = "Sort", Direction = SortDirection.Asc });
-                sorting.Add(new SortBy() { Name = "ProvinceName", Direction = SortDirection.Asc });
+                sorting.Add(new SortBy() { Name = "Sort", Direction = SortDirection.Ascending });
+                sorting.Add(new SortBy() { Name = "ProvinceName", Direction = SortDirection.Ascending });
             }
             
             query = query.Where(predicate).OrderBy(sorting);

@@ -5,7 +5,6 @@ namespace MideFen.Library
     public enum SortDirection
     {
         Ascending = 0,
-        Asc = Ascending,
         Descending = 1
     }
 }
