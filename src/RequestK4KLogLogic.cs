@@ -1061,13 +1061,13 @@ namespace BelteDor.Business
                 result.CarOwner = this.ConvertTaskToCarInfo(taskOwner, model.K4KOwner);
                 result.CarParties = this.ConvertTaskToCarInfo(taskParties, model.K4KParty);
 
-                result.PictureSignature = this.ConvertTaskPictureToAPITaskPicture(model.TaskPictures.Where(t => t.PictureTypeId == "PT05").FirstOrDefault());
-                result.Pictures = this.ConvertTaskPictureToAPITaskPictures(model.TaskPictures.Where(t => t.PictureTypeId != "PT05").ToList());
+                result.PictureSignature = this.ConvertTaskPictureToAPITaskPicture(model.TaskPictures.Where(t => t.PictureTypeId == TaskConsumerLogic.PictureTypeSignature).FirstOrDefault());
+                result.Pictures = this.ConvertTaskPictureToAPITaskPictures(model.TaskPictures.Where(t => t.PictureTypeId != TaskConsumerLogic.PictureTypeSignature).ToList());
 
                 result.TaskId = model.TaskId;
                 result.SendInsuranceError = model.SendInsuranceError;
 
-                result.TemplateESlip = logic.ConvertTemplateESlipToAPITemplateESlip(tempLogic.GetTemplateESlipByInsIdIfNullDefaultInsurerBeltedor(model.InsId, "K4K"));
+                result.TemplateESlip = logic.ConvertTemplateESlipToAPITemplateESlip(tempLogic.GetTemplateESlipByInsIdIfNullDefaultInsurerBeltedor(model.InsId, TaskConsumerLogic.TaskTypeK4KId));
 
             }
 
@@ -1268,8 +1268,8 @@ namespace BelteDor.Business
             if (model != null)
             {
                 result = new DataAccess.Entity.Task();
-                result.TaskTypeId = "K4K";
-                result.TaskProcessId = 1009;
+                result.TaskTypeId = TaskConsumerLogic.TaskTypeK4KId;
+                result.TaskProcessId = TaskConsumerLogic.StatusPolicyApprove;
                 result.AccId = model.AccId;
                 result.CarId = model.CarId;
                 result.CarRegisFront = model.CarInfo.CarRegisFront;

@@ -548,7 +548,7 @@ namespace BelteDor.Business.Master
                     data.CreateBy = request.Username;
                     data.UpdateBy = request.Username;
                     data.IsActive = true;
-                    data.AccountTypeId = 1;//เป็น User ที่มาจาก Register
+                    data.AccountTypeId = AccountTypeConsumer;//เป็น User ที่มาจาก Register
                     AddAccountProfile(data);
                     result.Result = new APIAccountSignupResponse() { AccId = data.AccId.ToString() };
                 }
@@ -593,7 +593,7 @@ namespace BelteDor.Business.Master
                     data.CreateBy = request.FirstName;
                     data.UpdateBy = request.FirstName;
                     data.IsActive = true;
-                    data.AccountTypeId = 1;//เป็น User ที่มาจาก Register
+                    data.AccountTypeId = AccountTypeConsumer;//เป็น User ที่มาจาก Register
                     AddAccountProfile(data);
                     result.Result = new APIAccountSigninResponse() { AccId = data.AccId.ToString() };
                 }
@@ -637,7 +637,7 @@ namespace BelteDor.Business.Master
                     data.CreateBy = request.FirstName;
                     data.UpdateBy = request.FirstName;
                     data.IsActive = true;
-                    data.AccountTypeId = 1;//เป็น User ที่มาจาก Register
+                    data.AccountTypeId = AccountTypeConsumer;//เป็น User ที่มาจาก Register
                     AddAccountProfile(data);
                     result.Result = new APIAccountSigninResponse() { AccId = data.AccId.ToString() };
                 }
@@ -994,7 +994,7 @@ namespace BelteDor.Business.Master
                     data.LastName = request.Lastname;
                     data.IsActive = true;
                     data.InsId = _ins_id_fenrifen;
-                    data.AccountTypeId = 1;//เป็น User ที่มาจาก Register
+                    data.AccountTypeId = AccountTypeConsumer;//เป็น User ที่มาจาก Register
                     AddAccountProfile(data);
                     result.Result = new APIAccountSignupResponse() { AccId = data.AccId.ToString() };
                 }
@@ -1036,7 +1036,7 @@ namespace BelteDor.Business.Master
                     data.LastName = request.Lastname;
                     data.IsActive = true;
                     data.InsId = _ins_id_cyvatia;
-                    data.AccountTypeId = 1;//เป็น User ที่มาจาก Register
+                    data.AccountTypeId = AccountTypeConsumer;//เป็น User ที่มาจาก Register
                     AddAccountProfile(data);
                     result.Result = new APIAccountSignupResponse() { AccId = data.AccId.ToString() };
                 }

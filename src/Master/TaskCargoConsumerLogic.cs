@@ -125,7 +125,7 @@ namespace BelteDor.Business.Master
                     DriverFirstName = model.DriverFirstName,
                     DriverLastName = model.DriverLastName,
                     DriverNumber = model.DriverPhoneNumber,
-                    TemplateESlip = taskConsLogic.ConvertTemplateESlipToAPITemplateESlip(templateLogic.GetTemplateESlipByInsIdIfNullDefaultInsurerBeltedor(model.InsId, "NA")),
+                    TemplateESlip = taskConsLogic.ConvertTemplateESlipToAPITemplateESlip(templateLogic.GetTemplateESlipByInsIdIfNullDefaultInsurerBeltedor(model.InsId, TaskConsumerLogic.TaskTypeNAId)),
                     TaskId = model.TaskId,
                     TaskProcess = taskConsLogic.ConvertTaskProcessToAPITaskProcess(model.TaskProcess),
                     Latitude = model.Latitude,
