@@ -93,7 +93,6 @@ namespace BelteDor.Business.Master
             List<Task> result = new List<Task>();
 
             var repo = new Repository<Task>(_context);
-            var query = new List<Task>();
             var q = repo.GetQuery();
             result = q.ToList();
             return result;
@@ -162,7 +161,7 @@ namespace BelteDor.Business.Master
 
                     var acc = new AccountProfileLogic(_context).GetAccountProfileById(request.AccId);
                     var updateBy = acc.FirstName + " " + acc.LastName;
-                    // The account must exist. A null profile makes the next line throw.
+                    // The account must exist. A null profile throws on the line above.
                     task.IsUpload = true;
                     task.UpdateBy = updateBy;
                     SaveTask(task);
@@ -223,8 +222,8 @@ namespace BelteDor.Business.Master
                             // Policy fields are copied from the car at edit time. A car with no
                             // policy stores empty strings and null dates.
                             task.PolicyCode = carInfo.CarPolicy !=null ? carInfo.CarPolicy.PolicyCode :"";
-                            task.PolicyStartdate = carInfo.CarPolicy != null ? (DateTime?)carInfo.CarPolicy.PolicyStartdate : null;
-                            task.PolicyEnddate = carInfo.CarPolicy != null ? (DateTime?)carInfo.CarPolicy.PolicyEnddate : null;
+                            task.PolicyStartdate = carInfo.CarPolicy != null ? carInfo.CarPolicy.PolicyStartdate : null;
+                            task.PolicyEnddate = carInfo.CarPolicy != null ? carInfo.CarPolicy.PolicyEnddate : null;
                             task.PolicyFirstName = carInfo.CarPolicy != null ? carInfo.CarPolicy.OwnerFirstName : "";
                             task.PolicyLastName = carInfo.CarPolicy != null ? carInfo.CarPolicy.OwnerLastName : "";
                             task.PolicyPhoneNumber = carInfo.CarPolicy != null ? carInfo.CarPolicy.OwnerPhoneNumber : "";
@@ -356,8 +355,8 @@ namespace BelteDor.Business.Master
                         task.DriverPhoneNumber = request.DriverNumber;
                         task.TaskProcessId = StatusWaitApprove;
                         task.PolicyCode = carInfo.CarPolicy !=null ? carInfo.CarPolicy.PolicyCode :"";
-                        task.PolicyStartdate = carInfo.CarPolicy != null ? (DateTime?)carInfo.CarPolicy.PolicyStartdate : null;
-                        task.PolicyEnddate = carInfo.CarPolicy != null ? (DateTime?)carInfo.CarPolicy.PolicyEnddate : null;
+                        task.PolicyStartdate = carInfo.CarPolicy != null ? carInfo.CarPolicy.PolicyStartdate : null;
+                        task.PolicyEnddate = carInfo.CarPolicy != null ? carInfo.CarPolicy.PolicyEnddate : null;
                         task.PolicyFirstName = carInfo.CarPolicy != null ? carInfo.CarPolicy.OwnerFirstName : "";
                         task.PolicyLastName = carInfo.CarPolicy != null ? carInfo.CarPolicy.OwnerLastName : "";
                         task.PolicyPhoneNumber = carInfo.CarPolicy != null ? carInfo.CarPolicy.OwnerPhoneNumber : "";
@@ -414,15 +413,13 @@ namespace BelteDor.Business.Master
         {
             BaseResult<long> result = new BaseResult<long>();
             // The display name comes from the authenticated user. When there is none, updateBy is
-            // used. The acc_id held in username is not written anywhere.
-            string username = (authen!= null ? authen.acc_id : "");
+            // used.
             string name = (authen != null ? authen.first_name + " " + authen.last_name: "");
             name = (name == "" ? updateBy : name);
             try
             {
                 var repo = new Repository<TaskPicture>(_context);
                 var repoTask = new Repository<Task>(_context);
-                GenerateID genID = new GenerateID(_context);
                 // PictureId 0 inserts a new picture. Any other value updates the stored one.
                 if (obj.PictureId == 0)
                 {
@@ -731,7 +728,7 @@ namespace BelteDor.Business.Master
                                 // The process log is taken from the task after its new status has
                                 // been set, so it records the waiting-for-approval status. It is
                                 // saved in the same SaveChanges.
-                                var updateTaskProcessLog = taskProcessLog.CreateTaskProcessLog(taskProcessLog.ConvertTaskToTaskProvessLog(updateTask));
+                                taskProcessLog.CreateTaskProcessLog(taskProcessLog.ConvertTaskToTaskProvessLog(updateTask));
                                 repo.SaveChanges();
                                 dbTransaction.Commit();
 
@@ -748,7 +745,6 @@ namespace BelteDor.Business.Master
                                 }
                                 else if (updateTask.TaskTypeId == TaskConsumerLogic.TaskTypeISPId)
                                 {
-                                    var taskBikeLogic = new TaskBikeLogic(_context);
                                     // Send email to insurer
                                     SendEmailWhenInspectionRequest(updateTask.TaskId,  httpContext);
                                 }
@@ -769,7 +765,7 @@ namespace BelteDor.Business.Master
                                 updateTask.UpdateDate = DateTime.Now;
                                 updateTask.UpdateBy = updateBy;
                                 var taskProcessLog = new TaskCargoProcessLogic(_context);
-                                var updateTaskProcessLog = taskProcessLog.CreateTaskCargoProcessLog(taskProcessLog.ConvertTaskCargoToTaskProvessLog(updateTask));
+                                taskProcessLog.CreateTaskCargoProcessLog(taskProcessLog.ConvertTaskCargoToTaskProvessLog(updateTask));
                                 repo.SaveChanges();
                                 dbTransaction.Commit();
 
@@ -882,17 +878,7 @@ namespace BelteDor.Business.Master
                     result.Result.PreviousPage = request.PageIndex - 1;
                 }
 
-                // PagingCriteria takes a zero-based index, hence the -1. The Skip calls below work
-                // from ThisPage and do not use this object.
-                var paging = new PagingCriteria
-                {
-                    PageIndex = request.PageIndex - 1,
-                    // -1 for loading next data block.
-                    PageSize = request.PageSize
-                };
-
                 var repo = new Repository<Task>(_context);
-                var query = new List<Task>();
 
                 var q = repo.GetQuery();
 
@@ -925,7 +911,6 @@ namespace BelteDor.Business.Master
                 if (!string.IsNullOrEmpty(request.InsId) && request.InsId == "IN0032")
                 {
                     var repoTC = new Repository<TaskCargo>(_context);
-                    var queryTC = new List<TaskCargo>();
 
                     var qTC = repoTC.GetQuery();
 
@@ -1049,8 +1034,6 @@ namespace BelteDor.Business.Master
             var query = repo.GetQuery();
 
             var predicate = ExpressionBuilder.True<Task>();
-            var predicate2 = ExpressionBuilder.True<Task>();
-            var mycolumnSearch = new List<string>();
             // Role 1 sees every insurer. For other roles a non-empty subscription list limits rows
             // to those insurers. An empty list adds no limit at all.
             if (subscribeInsurer.Count > 0 && auth.Role.roleId != 1)
@@ -1154,9 +1137,7 @@ namespace BelteDor.Business.Master
                 }
               
             }
-           
-            predicate2 = predicate;
-           
+
             var resultSet = new ResultSet<Task>();
             var orderings = GetTaskConsumerByConditionOrder(param);
 
@@ -1179,8 +1160,7 @@ namespace BelteDor.Business.Master
                 item.Ref1 = TextExtensions.CheckStringNull(t.Ref1);
                 item.Ref2 = TextExtensions.CheckStringNull(t.Ref2);
                 item.FirstName = TextExtensions.CheckStringNull(TextExtensions.CheckStringNulltoString(t.AccountProfile.FirstName) + " " + TextExtensions.CheckStringNulltoString(t.AccountProfile.LastName));
-                // Both branches of this conditional yield InsId, so the value is copied as is.
-                item.InsId = (t.InsId == null ? t.InsId : t.InsId);
+                item.InsId = t.InsId;
                 item.TaskProcessId = t.TaskProcessId;
                 item.TaskTypeId = t.TaskTypeId;
                 item.UpdateDate = t.UpdateDate.ConvertDateTimeToStringFormatDateTime("dd/MM/yyyy HH:mm");
@@ -1197,10 +1177,9 @@ namespace BelteDor.Business.Master
 
             var items = data.ToList();
 
-            // predicate2 is the same expression object as predicate, so the counts below use the
-            // full filter set apart from paging. The five status counters each run their own COUNT
-            // query over that filtered set.
-            var all = query.Where(predicate2);
+            // The counts below use the full filter set apart from paging. The five status counters
+            // each run their own COUNT query over that filtered set.
+            var all = query.Where(predicate);
 
             // recordsFiltered and recordsTotal both take rowCount from the ResultSet after the
             // paged read, so the grid shows one number for both.
@@ -1322,7 +1301,6 @@ namespace BelteDor.Business.Master
                 }
                 else
                 {
-                    var logCarInfo = new CarInfoLogic(_context);
                     var ctlCarInfo = new CarInfoLogic(_context);
 
                     var car = ctlCarInfo.GetCarInfoById(request.AccId, request.CarId.Value);
@@ -1383,7 +1361,7 @@ namespace BelteDor.Business.Master
                                         car.CarPolicy.PolicyCode = policy.policy_no;
                                     }
 
-                                    logCarInfo.UpdateCar(car);
+                                    ctlCarInfo.UpdateCar(car);
                                 }
                             }
                             else
@@ -1401,12 +1379,6 @@ namespace BelteDor.Business.Master
                             result.Result = new K4KResult();
                             result.Result.result = new Result() { success = "false", message = response.ResponseContent };
                             result.ThirdPartyError();
-                        }
-
-                        if (result.Result.result != null)
-                        {
-
-                            bool? isSuccess = result.Result.result.GetSuccessBool();
                         }
                     }
                     else
@@ -1429,7 +1401,6 @@ namespace BelteDor.Business.Master
             if (model != null)
             {
                 result = new List<APITaskInfo>();
-                var insLogic = new InsurerLogic(_language);
                 foreach (var item in model)
                 {
                     // Inspection tasks use their own mapping, which has no accident fields and
@@ -1472,7 +1443,6 @@ namespace BelteDor.Business.Master
             if (model != null)
             {
                 result = new List<APITaskInfo>();
-                var insLogic = new InsurerLogic(_language);
                 foreach ( var item in model)
                 {
                     result.Add(new APITaskInfo()
@@ -1556,8 +1526,6 @@ namespace BelteDor.Business.Master
             APITaskNaDetailResponse result = null;
             if (model != null)
             {
-                CarInfoLogic logicCarInfo = new CarInfoLogic(_language);
-                PartyAtFaultLogic AtFault = new PartyAtFaultLogic();
                 TemplateESlipLogic templateESlip = new TemplateESlipLogic();
                 RequestK4KLogLogic providerLogic = new RequestK4KLogLogic(_language);
 
@@ -1877,7 +1845,7 @@ namespace BelteDor.Business.Master
                             var logTaskProcess = new TaskProcessLogic(_context);
                             // The log row is created through the same context, so it is saved by
                             // the SaveChanges below and is inside this transaction.
-                            var createTaskProcess = logTaskProcess.CreateTaskProcessLog(taskProcess);
+                            logTaskProcess.CreateTaskProcessLog(taskProcess);
                         }
                         if (model.ClaimItems != null)
                         {
@@ -2133,7 +2101,7 @@ namespace BelteDor.Business.Master
                             taskProcess.CreateBy = model.UpdateBy;
                             taskProcess.TaskProcessId = model.TaskProcessId;
                             var logTaskProcess = new TaskProcessLogic(_context);
-                            var createTaskProcess = logTaskProcess.CreateTaskProcessLog(taskProcess);
+                            logTaskProcess.CreateTaskProcessLog(taskProcess);
                         }
                         if (model.TaskPictures != null && model.TaskPictures.Count > 0)
                         {
@@ -2326,7 +2294,6 @@ namespace BelteDor.Business.Master
             {
                 var repo = new Repository<TaskPicture>(_context);
                 var repoTask = new Repository<Task>(_context);
-                GenerateID genID = new GenerateID(_context);
                 if (obj.PictureId == 0)
                 {
                     obj.CreateDate = DateTime.Now;
@@ -2400,8 +2367,6 @@ namespace BelteDor.Business.Master
         public List<TaskType> GetTaskTypeList(bool? isActive = null, SortingCriteria sorting = null)
         {
             var repo = new Repository<TaskType>(_context);
-            var query = new List<TaskType>();
-
             var q = repo.GetQuery();
 
             var predicate = ExpressionBuilder.True<TaskType>();
@@ -2425,8 +2390,6 @@ namespace BelteDor.Business.Master
         public List<TaskType> GetTaskTypeListConsumer(bool? isActive = null, SortingCriteria sorting = null)
         {
             var repo = new Repository<TaskType>(_context);
-            var query = new List<TaskType>();
-
             var q = repo.GetQuery();
 
             var predicate = ExpressionBuilder.True<TaskType>();
@@ -2450,8 +2413,6 @@ namespace BelteDor.Business.Master
         public List<TaskProcess> GetTaskProcessList(bool? isActive = null, string taskTypeId = "", SortingCriteria sorting = null)
         {
             var repo = new Repository<TaskProcess>(_context);
-            var query = new List<TaskProcess>();
-
             var q = repo.GetQuery();
 
             var predicate = ExpressionBuilder.True<TaskProcess>();
@@ -2634,16 +2595,16 @@ namespace BelteDor.Business.Master
                 var ctlTask = new TaskConsumerLogic(_context);
                 var task = ctlTask.GetTaskById(taskId);
 
-                var ctlComany = new CompanyLogic();
+                var ctlCompany = new CompanyLogic();
 
                 // Mail goes to the first company linked to the insurer. With no company the method
                 // returns quietly.
-                List < Company > companys = ctlComany.GetCompanyInsureByInsId(task.InsId);
-                if (companys == null || companys.Count == 0)
+                List < Company > companies = ctlCompany.GetCompanyInsureByInsId(task.InsId);
+                if (companies == null || companies.Count == 0)
                 {
                     return;
                 }
-                var company = companys[0];
+                var company = companies[0];
 
                 var ctlDepartment = new DepartmentLogic();
                 Department department = null;
