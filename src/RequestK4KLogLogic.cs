@@ -532,8 +532,6 @@ namespace BelteDor.Business
                                 }
                                 else
                                 {
-                                    result.StatusCode = result.StatusCode;
-                                    result.Message = result.Message;
                                     result.SystemErrorMessage = result.Message;
                                 }
                             }
@@ -555,11 +553,6 @@ namespace BelteDor.Business
                             result.Result.result.message = apiResponse.ResponseContent;
 
                             result.ThirdPartyError();
-                        }
-
-                        if (result.Result.result != null)
-                        {
-                            result.Result.result.GetSuccessBool();
                         }
 
                     }
@@ -611,8 +604,6 @@ namespace BelteDor.Business
                 if (apiResponse.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     logger.Debug("SendInsuranceNoticeAndSaveNoticeCodeNoticeDate:ResponseContent = " + apiResponse.ResponseContent);
-                    System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-
                     if (apiResponse.ResponseContent != "")
                     {
                         result = Newtonsoft.Json.JsonConvert.DeserializeObject<BaseResult<K4KNotice>>(apiResponse.ResponseContent);
@@ -693,8 +684,6 @@ namespace BelteDor.Business
                 if (apiResponse.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     logger.Debug("SendInsuranceNoticeAndSaveNoticeCodeNoticeDateForNonAccident:ResponseContent = " + apiResponse.ResponseContent);
-                    System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-
                     if (apiResponse.ResponseContent != "")
                     {
                         result = Newtonsoft.Json.JsonConvert.DeserializeObject<BaseResult<K4KNotice>>(apiResponse.ResponseContent);
@@ -871,7 +860,7 @@ namespace BelteDor.Business
             }
             catch (Exception ex)
             {
-                logger.Error("SendEmailWhenK4KSuccess", ex);
+                logger.Error("SendEmailWhenNARequest", ex);
             }
         }
         #endregion
@@ -1045,12 +1034,8 @@ namespace BelteDor.Business
             TemplateESlipLogic tempLogic = new TemplateESlipLogic();
             if (model != null)
             {
-                CarInfoLogic carLogic = new CarInfoLogic("th");
-                PartyAtFaultLogic partyLogic = new PartyAtFaultLogic();
-                DataAccess.Entity.Task taskOwner = new DataAccess.Entity.Task();
-                DataAccess.Entity.Task taskParties = new DataAccess.Entity.Task();
-                taskOwner = logic.GetTaskByK4KOwner((Guid)model.K4KOwnerRefId);
-                taskParties = logic.GetTaskByK4KOwner((Guid)model.K4KPartyRefId);
+                DataAccess.Entity.Task taskOwner = logic.GetTaskByK4KOwner((Guid)model.K4KOwnerRefId);
+                DataAccess.Entity.Task taskParties = logic.GetTaskByK4KOwner((Guid)model.K4KPartyRefId);
                 result = new APITaskK4KDetailResponse();
                 result.AccidentDate = model.AccidentDate.ConvertDateTimeToString("dd MMM yy", this._language);
                 result.AccidentDateTime = model.AccidentDate.ConvertDateTimeToString("yyyy-MM-dd HH:mm:ss", this._language);
