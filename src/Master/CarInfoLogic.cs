@@ -169,8 +169,8 @@ namespace BelteDor.Business.Master
         }
         /// <summary>
         /// Adds a car when CarId is 0 and otherwise updates that car for the account. Any
-        /// exception, including a null CarId on line 159, comes back as a system error result
-        /// instead of being thrown.
+        /// exception, including a null CarId, comes back as a system error result instead of
+        /// being thrown.
         /// </summary>
         public BaseResult<bool?> SaveCar(APICarInfoRequest request)
         {
@@ -250,8 +250,8 @@ namespace BelteDor.Business.Master
                         else
                         {
                             // This second check treats a null province and an empty one as the
-                            // same. A plate stored without a province can pass line 160 and still
-                            // be caught here, and that case reports DuplicateData rather than
+                            // same. A plate stored without a province can pass the first check and
+                            // still be caught here, and that case reports DuplicateData rather than
                             // DuplicateCar.
                             if (!IsDuplicateCar(request))
                             {

@@ -36,27 +36,27 @@ namespace BelteDor.Business.Master
         public List<ConfigFeature> GetConfigFeatureList()
         {
             Repository<ConfigFeature> repoConfigFeature = new Repository<ConfigFeature>(_context);
-            List<ConfigFeature> ConfigFeature = new List<ConfigFeature>();
+            List<ConfigFeature> configFeatures = new List<ConfigFeature>();
             var query = repoConfigFeature.GetQuery();
 
-            ConfigFeature = query.ToList();
-            return ConfigFeature;
+            configFeatures = query.ToList();
+            return configFeatures;
         }
 
         public List<Insurer> GetInsureConfigFeatureList()
         {
-            Repository<Insurer> repoConfigFeature = new Repository<Insurer>(_context);
-            List<Insurer> ConfigFeature = new List<Insurer>();
-            var query = repoConfigFeature.GetQuery();
+            Repository<Insurer> repoInsurer = new Repository<Insurer>(_context);
+            List<Insurer> insurers = new List<Insurer>();
+            var query = repoInsurer.GetQuery();
 
-            ConfigFeature = query.ToList();
-            return ConfigFeature;
+            insurers = query.ToList();
+            return insurers;
         }
 
         public Insurer GetConfigFeatureById(string insId)
         {
-            Repository<Insurer> repoConfigFeature = new Repository<Insurer>(_context);
-            var query = repoConfigFeature.GetQuery();
+            Repository<Insurer> repoInsurer = new Repository<Insurer>(_context);
+            var query = repoInsurer.GetQuery();
 
             // SingleOrDefault throws if more than one insurer shares the InsID, and returns null
             // when none does.

@@ -43,21 +43,21 @@ namespace BelteDor.Business.Master
         /// </summary>
         public MappingCarTaskBike GetMappingCarTaskBike(Guid accId, string taskId)
         {
-            var mappingResp = new Repository<MappingCarTaskBike>(this._context)
+            var mapping = new Repository<MappingCarTaskBike>(this._context)
                                     .GetQuery()
                                     .Where(t => t.AccId == accId && t.TaskId == taskId)
                                     .FirstOrDefault();
-            return mappingResp;
+            return mapping;
         }
 
         public List<MappingCarTaskBike> GetMappingCarTaskBikes(Guid accId)
         {
-            var mappingResp = new Repository<MappingCarTaskBike>(this._context)
+            var mappings = new Repository<MappingCarTaskBike>(this._context)
                                     .GetQuery()
                                     .Where(t => t.AccId == accId && t.CarInfo.IsActive.Value == true)
                                     .OrderBy(o => o.CreateDate)
                                     .ToList();
-            return mappingResp;
+            return mappings;
         }
 
         /// <summary>
@@ -67,12 +67,12 @@ namespace BelteDor.Business.Master
         public bool IsDuplicateMappingCarTaskBike(Guid accId, string taskId)
         {
             bool result = false;
-            var mappingResp = new Repository<MappingCarTaskBike>(this._context)
+            var mappingCount = new Repository<MappingCarTaskBike>(this._context)
                                .GetQuery()
                                .Where(t => t.AccId == accId && t.TaskId == taskId && t.CarInfo.IsActive.Value == true)
                                .Count();
 
-            if (mappingResp > 0)
+            if (mappingCount > 0)
             {
                 result = true;
             }
@@ -89,13 +89,13 @@ namespace BelteDor.Business.Master
             var bresp = new BaseResult<bool>();
             try
             {
-                var mappingResp = new Repository<MappingCarTaskBike>(this._context);
+                var repo = new Repository<MappingCarTaskBike>(this._context);
 
                 // CreateDate is server local time and overwrites any value the caller set.
                 obj.CreateDate = DateTime.Now;
                 obj.CreateBy = "system";
-                mappingResp.Add(obj);
-                mappingResp.SaveChanges();
+                repo.Add(obj);
+                repo.SaveChanges();
 
                 bresp.Result = true;
             }

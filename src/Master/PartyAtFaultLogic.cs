@@ -30,11 +30,11 @@ namespace BelteDor.Business.Master
 
         public PartyAtFault GetPartyAtFaultById(int partyAtFaultId)
         {
-            var response = new Repository<PartyAtFault>(_context);
+            var repo = new Repository<PartyAtFault>(_context);
 
             // SingleOrDefault throws if more than one row has the id, and returns null if none
             // does.
-            return response.GetQuery().Where(t => t.PartyFaultId == partyAtFaultId).SingleOrDefault();
+            return repo.GetQuery().Where(t => t.PartyFaultId == partyAtFaultId).SingleOrDefault();
 
         }
 
@@ -45,9 +45,9 @@ namespace BelteDor.Business.Master
         {
             var model = new List<SyncPartyAtFault>();
 
-            var response = new Repository<PartyAtFault>(_context);
+            var repo = new Repository<PartyAtFault>(_context);
 
-            var query = response.GetQuery();
+            var query = repo.GetQuery();
             // The delta filter falls back to CreateDate for rows never updated. It does not filter
             // on IsActive, so changed inactive rows still reach the client with isActive false.
             if (lastSyncedDateTime != null)

@@ -28,18 +28,18 @@ namespace BelteDor.Business.Master
         /// </summary>
         public Province GetProvinceByProvinceName(string provinceName)
         {
-            var response = new Repository<Province>(this._context);
+            var repo = new Repository<Province>(this._context);
 
-            var query = response.GetQuery();
+            var query = repo.GetQuery();
 
             return query.Where(t => t.IsActive == true && t.ProvinceName.Trim() == provinceName.Trim()).FirstOrDefault();
         }
 
         public List<SyncProvince> GetProvinces(string language, DateTime? lastSyncedDateTime)
         {
-            var response = new Repository<Province>(this._context);
+            var repo = new Repository<Province>(this._context);
 
-            var query = response.GetQuery();
+            var query = repo.GetQuery();
 
             // A full sync returns every active province in store order.
             if (lastSyncedDateTime == null)
@@ -68,10 +68,9 @@ namespace BelteDor.Business.Master
 
         public List<Province> GetProvinceList(bool? isActive = null, SortingCriteria sorting = null)
         {
-            var response = new Repository<Province>(this._context);
-            var model = new List<Province>();
+            var repo = new Repository<Province>(this._context);
             
-            var query = response.GetQuery();
+            var query = repo.GetQuery();
             var predicate = ExpressionBuilder.True<Province>();
             
             // Passing false behaves like null, so no active filter is applied and all provinces

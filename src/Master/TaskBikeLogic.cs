@@ -69,23 +69,22 @@ namespace BelteDor.Business.Master
                 var mappingCarTaskLogic = new MappingCarTaskBikeLogic(_context);
                 // Guid.Parse throws on a malformed accId; that exception is reported by the catch
                 // as a system error.
-                var resulitngPolicy = mappingCarTaskLogic.GetMappingCarTaskBikes(Guid.Parse(accId));
+                var mappingCarTasks = mappingCarTaskLogic.GetMappingCarTaskBikes(Guid.Parse(accId));
 
                 // A null mapping list leaves Result null, while an empty list gives a response
                 // with an empty Tasks list.
-                if (resulitngPolicy != null)
+                if (mappingCarTasks != null)
                 {
                     result.Result = new APITaskBikeListResponse();
                     result.Result.Tasks = new List<APITaskBikesResponse>();
                     var taskLogic = new MideFen.Business.Master.TaskLogic();
-                    foreach (var mapCarTask in resulitngPolicy)
+                    foreach (var mapCarTask in mappingCarTasks)
                     {
                         var dbTask = taskLogic.GetTaskById(mapCarTask.TaskId);
                         // Mapped tasks that can no longer be loaded are skipped silently.
                         if (dbTask != null)
                         {
-                            APITaskBikesResponse task = new APITaskBikesResponse();
-                            task = ConvertTaskInfoToAPITaskBikesResponse(dbTask);
+                            APITaskBikesResponse task = ConvertTaskInfoToAPITaskBikesResponse(dbTask);
                             result.Result.Tasks.Add(task);
                         }
                     }
@@ -534,7 +533,7 @@ namespace BelteDor.Business.Master
             for (int i = 0; i < carRegis.Length; i++)
             {
                 var subString = carRegis.Substring(i, 1);
-                if (Regex.IsMatch(subString.ToString(), "^[ก-ฮ]$"))
+                if (Regex.IsMatch(subString, "^[ก-ฮ]$"))
                 {
                     indexOfCarRegisFrontAndCarRegisBack = i;
 

@@ -18,7 +18,7 @@ namespace BelteDor.Business.Utility
     public class DownloadPicture
     {
         /// <summary>
-        /// The id passed to this instance's constructor, which getTaskList reads.
+        /// The id passed to this instance's constructor, which getTask reads.
         /// </summary>
         private string _taskId;
        
@@ -28,15 +28,8 @@ namespace BelteDor.Business.Utility
             _taskId = id;
         }
 
-        /// <summary>
-        /// The task loaded here is not used. CreateZipClaim and getCarLicenseNo load it again by
-        /// the same id.
-        /// </summary>
         public ZipFile CreateZip()
         {
-            var TaskConsumerLogic = new TaskConsumerLogic("th");
-            var data = TaskConsumerLogic.GetTaskById(_taskId);
-
             return CreateZipClaim();
         }
 
@@ -55,10 +48,10 @@ namespace BelteDor.Business.Utility
             var fileName = getCarLicenseNo();
             zip.AddDirectoryByName(fileName);
           
-            var TaskConsumerLogic = new TaskConsumerLogic("th");
+            var taskConsumerLogic = new TaskConsumerLogic("th");
             // A null PictureApprove or IsActive counts as approved or active, so only pictures
             // explicitly marked false are left out.
-            var data = TaskConsumerLogic.GetTaskById(_taskId).TaskPictures.Where(t => (t.PictureApprove == null || t.PictureApprove == true) && (t.IsActive == null || t.IsActive == true));
+            var data = taskConsumerLogic.GetTaskById(_taskId).TaskPictures.Where(t => (t.PictureApprove == null || t.PictureApprove == true) && (t.IsActive == null || t.IsActive == true));
             List<string> typeImageOrFile = new List<string>();
             foreach (var item in data)
             {
@@ -193,11 +186,10 @@ namespace BelteDor.Business.Utility
 
 
         // General function
-        private BelteDor.DataAccess.Entity.Task getTaskList()
+        private BelteDor.DataAccess.Entity.Task getTask()
         {
-            var TaskConsumerLogic = new TaskConsumerLogic("th");
-            var data = new BelteDor.DataAccess.Entity.Task();
-            data = TaskConsumerLogic.GetTaskById(_taskId);
+            var taskConsumerLogic = new TaskConsumerLogic("th");
+            var data = taskConsumerLogic.GetTaskById(_taskId);
 
             return data;
         }
@@ -207,7 +199,7 @@ namespace BelteDor.Business.Utility
         }
         public string getCarLicenseNo()
         {
-            var data = getTaskList();
+            var data = getTask();
           
             // Removes spaces and dashes after joining, so front "AB-1", back "23" and province "X
             // Y" give "AB123_XY". A null province gives a trailing "_".
