@@ -32,7 +32,6 @@ namespace BelteDor.Business.Master
         public List<EmailConfig> GetEmailConfigList(string insId)
         {
             var r_EmailConfig = new Repository<EmailConfig>(_context);
-            var ret = new List<EmailConfig>();
             IQueryable<EmailConfig> query = r_EmailConfig.GetQuery();
             // Both null and empty insId skip the insurer filter and return the rows of every insurer.
             if (!String.IsNullOrEmpty(insId))
@@ -44,7 +43,6 @@ namespace BelteDor.Business.Master
         public EmailConfig GetEmailConfigById(int id)
         {
             var r_EmailConfig = new Repository<EmailConfig>(_context);
-            var ret = new List<EmailConfig>();
             IQueryable<EmailConfig> query = r_EmailConfig.GetQuery();
             // SingleOrDefault throws if more than one row has this id; none gives null.
             var obj = query.Where(t => t.Id == id).SingleOrDefault();

@@ -36,7 +36,6 @@ namespace BelteDor.Business.Master
         public List<Insurer> GetInsurerList(bool? isActive = null, SortingCriteria sorting = null)
         {
             var r_insurer = new Repository<Insurer>(_context);
-            var ret = new List<Insurer>();
             IQueryable<Insurer> query = r_insurer.GetQuery();
 
             var condition = ExpressionBuilder.True<Insurer>();

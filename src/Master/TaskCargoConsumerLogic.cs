@@ -112,7 +112,6 @@ namespace BelteDor.Business.Master
             // The process and e-slip conversion always uses "th", whatever language this instance
             // was created with.
             var taskConsLogic = new TaskConsumerLogic("th");
-            var reqeustLogLogic = new RequestK4KLogLogic(this._language);
             if (model != null)
             {
                 TemplateESlipLogic templateLogic = new TemplateESlipLogic();

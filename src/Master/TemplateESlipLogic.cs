@@ -29,7 +29,6 @@ namespace BelteDor.Business.Master
         public List<TemplateESlip> GetTemplateESlipList()
         {
             Repository<TemplateESlip> db = new Repository<TemplateESlip>(_context);
-            List<TemplateESlip> obj = new List<TemplateESlip>();
             var find = db.GetQuery();
             return find.ToList();
         }
@@ -37,7 +36,6 @@ namespace BelteDor.Business.Master
         public TemplateESlip GetTemplateESlipById(int id)
         {
             Repository<TemplateESlip> db = new Repository<TemplateESlip>(_context);
-            List<TemplateESlip> obj = new List<TemplateESlip>();
             var find = db.GetQuery();
             return find.Where(t => t.Id == id).SingleOrDefault();
         }
@@ -49,7 +47,6 @@ namespace BelteDor.Business.Master
         public TemplateESlip GetTemplateESlipByInsIdIfNullDefaultInsurerBeltedor(string insId, string taskTypeId)
         {
             Repository<TemplateESlip> db = new Repository<TemplateESlip>(_context);
-            List<TemplateESlip> obj = new List<TemplateESlip>();
             var find = db.GetQuery();
             // SingleOrDefault throws if more than one template matches the insurer and task type,
             // so each pair must stay unique.

@@ -25,13 +25,6 @@ namespace BelteDor.Business.Utility
         private const string ApplicationID = "YOUR_FCM_SERVER_KEY";
         private const string SenderId = "YOUR_FCM_SENDER_ID";
 
-        /// <summary>
-        /// These two constants are not used by the shown code. 1006 is also the value of
-        /// EPushType.Other.
-        /// </summary>
-        private const int StatusApproveImage = 1015;
-        private const int StatusRejectImage = 1006;
-
         public enum EApplication
         {
             BelteDorBike = 4

@@ -112,10 +112,10 @@ namespace BelteDor.Business.Utility
                     {
                         // [YY] cannot match inside [YYYY], because its closing bracket must follow
                         // two Ys, so the order of the two replacements does not matter.
-                        sNewID = sNewID.Replace("[YY]", sYYYY.ToString().Substring(2));
-                        sNewID = sNewID.Replace("[YYYY]", sYYYY.ToString());
-                        sNewID = sNewID.Replace("[MM]", sMM.ToString());
-                        sNewID = sNewID.Replace("[DD]", sDD.ToString());
+                        sNewID = sNewID.Replace("[YY]", sYYYY.Substring(2));
+                        sNewID = sNewID.Replace("[YYYY]", sYYYY);
+                        sNewID = sNewID.Replace("[MM]", sMM);
+                        sNewID = sNewID.Replace("[DD]", sDD);
                     }
 
                     // [N] is replaced last, so a number can never be mistaken for a token.
