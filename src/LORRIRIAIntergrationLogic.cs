@@ -196,6 +196,6 @@ namespace BelteDor.Business
         /// <summary>
         /// log4net ILog
         /// </summary>
-        private static readonly ILog logger = LogManager.GetLogger(typeof(RequestK4KLogLogic));
+        private static readonly ILog logger = LogManager.GetLogger(typeof(LORRIRIAIntergrationLogic));
     }
 }

@@ -173,7 +173,7 @@ namespace BelteDor.Business.Master
             }
             return result;
         }
-        #region task nigication assistance
+        #region task non accident
         /// <summary>
         /// Edits an NA request in place and replaces its causes of loss. Only the owning account
         /// can edit.
